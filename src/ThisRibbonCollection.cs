@@ -5,7 +5,7 @@ namespace Lorvolin.CA.OutlookIntegration2003 {
     [System.Diagnostics.DebuggerNonUserCode()]
     [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "9.0.0.0")]
     internal sealed class ThisRibbonCollection : RibbonReadOnlyCollection {
-        internal ThisRibbonCollection this[Inspector inspector] {
+        internal ThisRibbonCollection this[Microsoft.Office.Interop.Outlook.Inspector inspector] {
             get {
                 return this.GetRibbonContextCollection<ThisRibbonCollection>(inspector);
             }

@@ -8,6 +8,7 @@ using Microsoft.Office.Interop.Outlook;
 using Lorvolin.LoggerIF;
 using Lorvolin.CA.OutlookIntegrationCommon.Interface;
 using Lorvolin.CA.OutlookIntegrationCommon.Features.NS1000;
+using Exception = System.Exception;
 
 namespace Lorvolin.CA.OutlookIntegration2003.AddIn
 {

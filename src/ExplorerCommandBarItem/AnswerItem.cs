@@ -36,6 +36,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     this.button = (CommandBarButton)this.CommandBar.CommandBar.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlButton, Constant.Missing, Constant.Missing, Constant.Missing, true);
                     this.button.Tag = "CA_exp_Answer";
                     this.Tag = this.button.Tag;
+                    this.button.Click += ButtonClicked;
                     this.Style = MsoButtonStyle.msoButtonIconAndCaption;
                     this.Picture = IPictureDispConverter.GetIPictureDispFromPicture(Resources.answer_bmp);
                     // The mask bitmap sets which pixels of the picture are transparent.
@@ -59,6 +60,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                 // The base is only deinitialized if the button was created.
                 if (this.button != null)
                 {
+                    this.button.Click -= ButtonClicked;
                     base.Deinitialize();
                     this.button = null;
                 }

@@ -47,6 +47,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                                                                                              true);
                     this.button.Tag = "CA_exp_CallStatus";
                     this.Tag = this.button.Tag;
+                    this.button.Click += ButtonClicked;
 
                     this.Style = MsoButtonStyle.msoButtonAutomatic;
                     this.Picture = IPictureDispConverter.GetIPictureDispFromPicture(Resources.no_call_bmp);
@@ -56,6 +57,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     // The controller must be set on the menu before the first refresh below fills
                     // it with calls.
                     callMenu.SetController(this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller);
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.CallManager.CallAvailabilityUpdated += CallManagerCallAvailabiltyUpdated;
 
                     // Syncs the icon and menu with calls that already exist when the button is
                     // created.
@@ -82,6 +84,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                 // calls have no effect.
                 if (null != this.button)
                 {
+                    this.button.Click -= ButtonClicked;
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.CallManager.CallAvailabilityUpdated -= CallManagerCallAvailabiltyUpdated;
                     base.Deinitialize();
                     this.callMenu.ClearAll();
                     this.callMenu.ResetController();

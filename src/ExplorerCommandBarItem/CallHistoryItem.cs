@@ -44,6 +44,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                 // setters after it apply to this item.
                 button.Tag = "CA_exp_CallHistory";
                 Tag = button.Tag;
+                button.Click += ButtonClicked;
                 Style = MsoButtonStyle.msoButtonAutomatic;
                 Picture = IPictureDispConverter.GetIPictureDispFromPicture(Resources.call_history_bmp);
                 Mask = IPictureDispConverter.GetIPictureDispFromPicture(Resources.call_history_mask_bmp);
@@ -63,6 +64,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             DebugLog.Instance.Enter(MethodBase.GetCurrentMethod());
             if (button != null)
             {
+                button.Click -= ButtonClicked;
                 base.Deinitialize();
                 button = null;
             }

@@ -10,7 +10,6 @@ using Lorvolin.CA.OutlookIntegrationCommon.Common;
 using Lorvolin.CA.OutlookIntegrationCommon.Contact;
 using Lorvolin.CA.OutlookIntegrationCommon.Language;
 using Lorvolin.LoggerIF;
-using ExtendedMapiHelper;
 
 namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
 {
@@ -53,6 +52,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     this.button.Tag = "CA_exp_Contact";
 
                     this.Tag = this.button.Tag;
+                    this.button.Click += Button_Click;
+                    ((ExplorerEvents_10_Event)this.CommandBar.WrappedExplorer.Explorer).SelectionChange += Explorer_SelectionChange;
                     this.Style = MsoButtonStyle.msoButtonIcon;
                     this.Picture = Properties.Resources.contact_bmp.GetIPictureDispFromPicture();
                     this.Mask = Properties.Resources.contact_mask_bmp.GetIPictureDispFromPicture();
@@ -65,6 +66,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     checkSelectionTimer.Stop();
                     checkSelectionTimer.AutoReset = true;
                     checkSelectionTimer.Interval = 1000;
+                    checkSelectionTimer.Elapsed += CheckSelectionTimer_Elapsed;
                     checkSelectionTimer.Start();
                 }
             }
@@ -84,9 +86,12 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             // disposed in every case.
             if (this.button != null)
             {
+                this.button.Click -= Button_Click;
+                ((ExplorerEvents_10_Event)this.CommandBar.WrappedExplorer.Explorer).SelectionChange -= Explorer_SelectionChange;
                 base.Deinitialize();
                 this.button = null;
             }
+            checkSelectionTimer.Elapsed -= CheckSelectionTimer_Elapsed;
             checkSelectionTimer.Stop();
             checkSelectionTimer.Dispose();
         }

@@ -47,6 +47,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     this.comboBox = (CommandBarComboBox)this.CommandBar.CommandBar.Controls.Add(MsoControlType.msoControlComboBox, Constant.Missing, Constant.Missing, Constant.Missing, true);
                     this.comboBox.Tag = "CA_exp_CallComboBox";
                     this.Tag = this.comboBox.Tag;
+                    this.comboBox.Change += ComboBoxChanged;
+                    this.timerDialClear.Elapsed += timerDialClearElapsed;
 
                     this.ComboBoxStyle = MsoComboStyle.msoComboLabel;
                     this.BeginGroup = this.AddSeparator;
@@ -57,6 +59,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
 
                     this.dialHistoryList = this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.SettingsManager.GetDialedNumbers();
                     this.UpdateDialedHistory();
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.AccountManager.LoginStatusChanged += AccountManagerLoginStatusChanged;
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.SettingsManager.DialedNumbersUpdated += SettingsManagerDialedNumbersUpdated;
                 }
             }
             catch (Exception ex)
@@ -72,9 +76,13 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             {
                 if (this.comboBox != null)
                 {
+                    this.comboBox.Change -= ComboBoxChanged;
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.AccountManager.LoginStatusChanged -= AccountManagerLoginStatusChanged;
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.SettingsManager.DialedNumbersUpdated -= SettingsManagerDialedNumbersUpdated;
                     base.Deinitialize();
                     this.comboBox = null;
                 }
+                this.timerDialClear.Elapsed -= timerDialClearElapsed;
                 this.timerDialClear.Stop();
                 this.timerFindControls.Stop();
                 this.timerDialClear = null;

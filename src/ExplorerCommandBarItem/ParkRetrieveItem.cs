@@ -43,6 +43,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                 // receives it through this.Tag.
                 this.button.Tag = "CA_exp_ParkRetrieve";
                 this.Tag = this.button.Tag;
+                this.button.Click += ButtonClicked;
 
                 this.Style = MsoButtonStyle.msoButtonAutomatic;
                 this.Picture = IPictureDispConverter.GetIPictureDispFromPicture(Resources.ParkRetrieve_bmp);
@@ -65,6 +66,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             // harmless.
             if (null != this.button)
             {
+                this.button.Click -= ButtonClicked;
                 base.Deinitialize();
                 this.button = null;
             }

@@ -54,6 +54,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     // same string.
                     button.Tag = "CA_exp_PresenceSettingsItem";
                     Tag = button.Tag;
+                    button.Click += ButtonClicked;
                     Style = MsoButtonStyle.msoButtonIconAndCaption;
                     // The disconnected icon is shown until a real presence status arrives through
                     // UpdateUI.
@@ -65,6 +66,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     // The menu needs the controller before it is shown, so this comes before base
                     // initialization, which may refresh the UI.
                     presenceMenu.SetController(this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller);
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.PresenceManager.OwnPresenceStatusUpdated += OwnPresenceStatusUpdated;
                     base.Initialize();
                 }
             }
@@ -84,6 +86,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             {
                 if (button != null)
                 {
+                    button.Click -= ButtonClicked;
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.PresenceManager.OwnPresenceStatusUpdated -= OwnPresenceStatusUpdated;
                     // Base deinitialization runs first, while the menu still has its controller,
                     // and only then is the menu cleared and detached.
                     base.Deinitialize();

@@ -63,6 +63,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem
                         contactButton.Tag = "CA_ins_Contact";
                         // The item Tag is taken from the button, so both carry the same value.
                         Tag = contactButton.Tag;
+                        contactButton.Click += ContactButtonClicked;
 
                         Style = MsoButtonStyle.msoButtonAutomatic;
 
@@ -96,6 +97,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem
             // try/catch here.
             if (contactButton != null)
             {
+                contactButton.Click -= ContactButtonClicked;
                 base.Deinitialize();
                 contactButton = null;
             }

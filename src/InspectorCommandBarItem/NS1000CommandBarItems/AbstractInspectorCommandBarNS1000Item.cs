@@ -63,6 +63,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem.NS1000Comma
                     Button = (CommandBarButton)CommandBar.CommandBar.Controls.Add(MsoControlType.msoControlButton, Constant.Missing, parameter, Constant.Missing, true);
 
                     Button.Tag = Tag;
+                    Button.Click += ButtonClicked;
                     // Style, images and separator are applied through base-class properties, which
                     // are set only after Button exists.
                     Style = MsoButtonStyle.msoButtonAutomatic;
@@ -109,6 +110,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem.NS1000Comma
                 // Only a created button is torn down, so calling Deinitialize twice is harmless.
                 if (Button != null)
                 {
+                    Button.Click -= ButtonClicked;
                     base.Deinitialize();
 
                     Button = null;
