@@ -60,7 +60,8 @@ namespace Lorvolin.LoggerIF
             string line = writer.Write(level, method, message, exception);
             try
             {
-                Console.Error.WriteLine(line);
+                // The console gets the first line; the log file keeps the stack trace.
+                Console.Error.WriteLine(line.Split('\n')[0].TrimEnd('\r'));
             }
             catch (System.IO.IOException)
             {
