@@ -46,6 +46,12 @@ namespace Lorvolin.CA.OutlookIntegrationDataContracts
         [DataMember] public bool IsCallIdChanged { get; set; }
         [DataMember] public Dictionary<CallControlButtonType, CallControlButtonState> CallControlButton { get; set; } = new Dictionary<CallControlButtonType, CallControlButtonState>();
 
+        /// <summary>For the logs: "call &lt;id&gt; &lt;number&gt; &lt;status&gt;".</summary>
+        public override string ToString()
+        {
+            return string.Format("call {0} {1} {2}{3}", CallId, CallerNumber, CallStatus, IsCallIdChanged ? " (id changed)" : string.Empty);
+        }
+
         /// <summary>
         /// 0 when id, number, status and every button state are the same.
         /// </summary>
