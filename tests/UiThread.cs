@@ -77,6 +77,11 @@ namespace Lorvolin.Tests
 
         public string StartOutput { get; }
 
+        public Microsoft.Office.Tools.Outlook.OutlookAddIn AddIn
+        {
+            get { return commands.AddIn; }
+        }
+
         public string Execute(string commandLine)
         {
             return UiThread.Run(() => commands.Execute(commandLine));

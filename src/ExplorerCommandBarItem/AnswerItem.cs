@@ -60,7 +60,6 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                 // The base is only deinitialized if the button was created.
                 if (this.button != null)
                 {
-                    this.button.Click -= ButtonClicked;
                     base.Deinitialize();
                     this.button = null;
                 }

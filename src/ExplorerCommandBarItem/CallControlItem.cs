@@ -84,8 +84,6 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                 // calls have no effect.
                 if (null != this.button)
                 {
-                    this.button.Click -= ButtonClicked;
-                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.CallManager.CallAvailabilityUpdated -= CallManagerCallAvailabiltyUpdated;
                     base.Deinitialize();
                     this.callMenu.ClearAll();
                     this.callMenu.ResetController();

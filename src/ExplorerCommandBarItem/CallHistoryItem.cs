@@ -64,7 +64,6 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             DebugLog.Instance.Enter(MethodBase.GetCurrentMethod());
             if (button != null)
             {
-                button.Click -= ButtonClicked;
                 base.Deinitialize();
                 button = null;
             }

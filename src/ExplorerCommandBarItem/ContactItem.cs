@@ -86,12 +86,9 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             // disposed in every case.
             if (this.button != null)
             {
-                this.button.Click -= Button_Click;
-                ((ExplorerEvents_10_Event)this.CommandBar.WrappedExplorer.Explorer).SelectionChange -= Explorer_SelectionChange;
                 base.Deinitialize();
                 this.button = null;
             }
-            checkSelectionTimer.Elapsed -= CheckSelectionTimer_Elapsed;
             checkSelectionTimer.Stop();
             checkSelectionTimer.Dispose();
         }

@@ -76,13 +76,9 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             {
                 if (this.comboBox != null)
                 {
-                    this.comboBox.Change -= ComboBoxChanged;
-                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.AccountManager.LoginStatusChanged -= AccountManagerLoginStatusChanged;
-                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.SettingsManager.DialedNumbersUpdated -= SettingsManagerDialedNumbersUpdated;
                     base.Deinitialize();
                     this.comboBox = null;
                 }
-                this.timerDialClear.Elapsed -= timerDialClearElapsed;
                 this.timerDialClear.Stop();
                 this.timerFindControls.Stop();
                 this.timerDialClear = null;

@@ -66,7 +66,6 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             // harmless.
             if (null != this.button)
             {
-                this.button.Click -= ButtonClicked;
                 base.Deinitialize();
                 this.button = null;
             }

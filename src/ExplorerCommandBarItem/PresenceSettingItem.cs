@@ -86,8 +86,6 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             {
                 if (button != null)
                 {
-                    button.Click -= ButtonClicked;
-                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.PresenceManager.OwnPresenceStatusUpdated -= OwnPresenceStatusUpdated;
                     // Base deinitialization runs first, while the menu still has its controller,
                     // and only then is the menu cleared and detached.
                     base.Deinitialize();

@@ -97,7 +97,6 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem
             // try/catch here.
             if (contactButton != null)
             {
-                contactButton.Click -= ContactButtonClicked;
                 base.Deinitialize();
                 contactButton = null;
             }

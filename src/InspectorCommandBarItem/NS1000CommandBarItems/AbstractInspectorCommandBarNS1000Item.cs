@@ -110,7 +110,6 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem.NS1000Comma
                 // Only a created button is torn down, so calling Deinitialize twice is harmless.
                 if (Button != null)
                 {
-                    Button.Click -= ButtonClicked;
                     base.Deinitialize();
 
                     Button = null;
