@@ -1,0 +1,56 @@
+using Xunit;
+
+namespace Lorvolin.Tests
+{
+    /// <summary>
+    /// Calls through the toolbars, with the client stand-in playing the PBX and the far end.
+    /// </summary>
+    public class CallTests
+    {
+        private static bool Shows(Host host, string tag, string state)
+        {
+            string bars = host.Execute("bars");
+            int at = bars.IndexOf("tag=\"" + tag + "\"");
+            return at >= 0 && bars.Substring(at, bars.IndexOf('\n', at) - at).Contains(state);
+        }
+
+        [Fact]
+        public void IncomingCallPopsTheContactAndIsAnsweredAndHungUpFromTheToolbars()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                host.Execute("contact \"Erika Mustermann\" 0301234");
+                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
+
+                client.Execute("ring 0301234");
+                Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("inspector \"Erika Mustermann - Contact\" active")));
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_CallStatus", "caption=\"Incoming Call\"")));
+
+                host.Execute("click CA_ins_Answer");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_CallStatus", "caption=\"Connected\"")));
+                Assert.Contains("Talking", client.Execute("calls"));
+
+                host.Execute("activate 1");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_HangUp", "visible=true enabled=true")));
+                host.Execute("click CA_exp_HangUp");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_HangUp", "enabled=false")));
+                Assert.DoesNotContain("Talking", client.Execute("calls"));
+            }
+        }
+
+        [Fact]
+        public void DialBoxCallsTheNumberAndKeepsItInTheDialHistory()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_CallComboBox", "visible=true enabled=true")));
+                host.Execute("type CA_exp_CallComboBox 0301234");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging")));
+                host.Execute("activate 1");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_CallComboBox", "items=[\"0301234\"]")));
+            }
+        }
+    }
+}
