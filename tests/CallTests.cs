@@ -52,5 +52,50 @@ namespace Lorvolin.Tests
                 Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_CallComboBox", "items=[\"0301234\"]")));
             }
         }
+    
+        [Fact]
+        public void HeldCallIsRetrievedAndParkedCallIsPickedUpAgain()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
+                client.Execute("ring 0301234");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_Answer", "visible=true enabled=true")));
+                host.Execute("click CA_ins_Answer");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_HoldCall", "caption=\"Hold\" visible=true enabled=true")));
+
+                host.Execute("click CA_ins_HoldCall");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_HoldCall", "caption=\"Retrieve\"")));
+                Assert.Contains("Hold", client.Execute("calls"));
+                host.Execute("click CA_ins_HoldCall");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("Talking")));
+
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_ParkCall", "visible=true enabled=true")));
+                host.Execute("click CA_ins_ParkCall");
+                Assert.True(UiThread.WaitFor(() => !client.Execute("calls").Contains("Talking")));
+                host.Execute("activate 1");
+                host.Execute("click CA_exp_ParkRetrieve");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("Talking")));
+            }
+        }
+
+        [Fact]
+        public void PresenceIsChosenFromTheMenuAndFollowsTheClient()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_PresenceSettingsItem", "caption=\"Available\" visible=true enabled=true")));
+                host.Execute("click CA_exp_PresenceSettingsItem");
+                Assert.Contains("menuitem \"Busy\"", host.Execute("menu"));
+                host.Execute("menuclick Busy");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_PresenceSettingsItem", "caption=\"Busy\"")));
+                Assert.Contains("Busy", client.Execute("calls"));
+
+                client.Execute("presence Away");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_PresenceSettingsItem", "caption=\"Away\"")));
+            }
+        }
     }
 }
