@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Lorvolin.Tests
@@ -95,6 +96,45 @@ namespace Lorvolin.Tests
 
                 client.Execute("presence Away");
                 Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_PresenceSettingsItem", "caption=\"Away\"")));
+            }
+        }
+    
+        [Fact]
+        public void CallIsRecordedAndTransferredFromTheContactWindow()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
+                client.Execute("ring 0301234");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_Answer", "visible=true enabled=true")));
+                host.Execute("click CA_ins_Answer");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_RecordToVM", "visible=true enabled=true")));
+
+                host.Execute("click CA_ins_RecordToVM");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_RecordToVM", "caption=\"Stop Recording\"")));
+
+                host.Execute("type CA_ins_TransferCallComboBox 202");
+                Assert.True(UiThread.WaitFor(() => !client.Execute("calls").Contains("0301234")));
+            }
+        }
+
+        [Fact]
+        public void ContactMenuOfTheSelectedContactCallsItsNumber()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                host.Execute("contact \"Erika Mustermann\" 0301234 erika@example.com");
+                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
+                host.Execute("select-contact \"Erika Mustermann\"");
+                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_Contact", "visible=true enabled=true")));
+
+                host.Execute("click CA_exp_Contact");
+                string menu = host.Execute("menu");
+                string call = menu.Split('\n').First(line => line.Contains("0301234")).Split('"')[1];
+                host.Execute("menuclick \"" + call + "\"");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging")));
             }
         }
     }
