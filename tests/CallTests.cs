@@ -8,11 +8,13 @@ namespace Lorvolin.Tests
     /// </summary>
     public class CallTests
     {
-        private static bool Shows(Host host, string tag, string state)
+        /// <summary>A call from 0301234 rings and is answered from its contact window's toolbar.</summary>
+        private static void AnswerIncomingCall(Client client, Host host)
         {
-            string bars = host.Execute("bars");
-            int at = bars.IndexOf("tag=\"" + tag + "\"");
-            return at >= 0 && bars.Substring(at, bars.IndexOf('\n', at) - at).Contains(state);
+            Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
+            client.Execute("ring 0301234");
+            Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_Answer", "visible=true enabled=true")));
+            host.Execute("click CA_ins_Answer");
         }
 
         [Fact]
@@ -26,16 +28,16 @@ namespace Lorvolin.Tests
 
                 client.Execute("ring 0301234");
                 Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("inspector \"Erika Mustermann - Contact\" active")));
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_CallStatus", "caption=\"Incoming Call\"")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"Incoming Call\"")));
 
                 host.Execute("click CA_ins_Answer");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_CallStatus", "caption=\"Connected\"")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"Connected\"")));
                 Assert.Contains("Talking", client.Execute("calls"));
 
                 host.Execute("activate 1");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_HangUp", "visible=true enabled=true")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_HangUp", "visible=true enabled=true")));
                 host.Execute("click CA_exp_HangUp");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_HangUp", "enabled=false")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_HangUp", "enabled=false")));
                 Assert.DoesNotContain("Talking", client.Execute("calls"));
             }
         }
@@ -46,33 +48,30 @@ namespace Lorvolin.Tests
             using (Client client = new Client())
             using (Host host = new Host())
             {
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_CallComboBox", "visible=true enabled=true")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "visible=true enabled=true")));
                 host.Execute("type CA_exp_CallComboBox 0301234");
                 Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging")));
                 host.Execute("activate 1");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_CallComboBox", "items=[\"0301234\"]")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "items=[\"0301234\"]")));
             }
         }
-    
+
         [Fact]
         public void HeldCallIsRetrievedAndParkedCallIsPickedUpAgain()
         {
             using (Client client = new Client())
             using (Host host = new Host())
             {
-                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
-                client.Execute("ring 0301234");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_Answer", "visible=true enabled=true")));
-                host.Execute("click CA_ins_Answer");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_HoldCall", "caption=\"Hold\" visible=true enabled=true")));
+                AnswerIncomingCall(client, host);
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_HoldCall", "caption=\"Hold\" visible=true enabled=true")));
 
                 host.Execute("click CA_ins_HoldCall");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_HoldCall", "caption=\"Retrieve\"")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_HoldCall", "caption=\"Retrieve\"")));
                 Assert.Contains("Hold", client.Execute("calls"));
                 host.Execute("click CA_ins_HoldCall");
                 Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("Talking")));
 
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_ParkCall", "visible=true enabled=true")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_ParkCall", "visible=true enabled=true")));
                 host.Execute("click CA_ins_ParkCall");
                 Assert.True(UiThread.WaitFor(() => !client.Execute("calls").Contains("Talking")));
                 host.Execute("activate 1");
@@ -87,32 +86,29 @@ namespace Lorvolin.Tests
             using (Client client = new Client())
             using (Host host = new Host())
             {
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_PresenceSettingsItem", "caption=\"Available\" visible=true enabled=true")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_PresenceSettingsItem", "caption=\"Available\" visible=true enabled=true")));
                 host.Execute("click CA_exp_PresenceSettingsItem");
                 Assert.Contains("menuitem \"Busy\"", host.Execute("menu"));
                 host.Execute("menuclick Busy");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_PresenceSettingsItem", "caption=\"Busy\"")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_PresenceSettingsItem", "caption=\"Busy\"")));
                 Assert.Contains("Busy", client.Execute("calls"));
 
                 client.Execute("presence Away");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_PresenceSettingsItem", "caption=\"Away\"")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_PresenceSettingsItem", "caption=\"Away\"")));
             }
         }
-    
+
         [Fact]
         public void CallIsRecordedAndTransferredFromTheContactWindow()
         {
             using (Client client = new Client())
             using (Host host = new Host())
             {
-                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
-                client.Execute("ring 0301234");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_Answer", "visible=true enabled=true")));
-                host.Execute("click CA_ins_Answer");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_RecordToVM", "visible=true enabled=true")));
+                AnswerIncomingCall(client, host);
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_RecordToVM", "visible=true enabled=true")));
 
                 host.Execute("click CA_ins_RecordToVM");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_RecordToVM", "caption=\"Stop Recording\"")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_RecordToVM", "caption=\"Stop Recording\"")));
 
                 host.Execute("type CA_ins_TransferCallComboBox 202");
                 Assert.True(UiThread.WaitFor(() => !client.Execute("calls").Contains("0301234")));
@@ -128,7 +124,7 @@ namespace Lorvolin.Tests
                 host.Execute("contact \"Erika Mustermann\" 0301234 erika@example.com");
                 Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
                 host.Execute("select-contact \"Erika Mustermann\"");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_Contact", "visible=true enabled=true")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_Contact", "visible=true enabled=true")));
 
                 host.Execute("click CA_exp_Contact");
                 string menu = host.Execute("menu");

@@ -9,32 +9,25 @@ namespace Lorvolin.Tests
     /// </summary>
     public class ConnectionTests
     {
-        private static bool Shows(Host host, string tag, string state)
-        {
-            string bars = host.Execute("bars");
-            int at = bars.IndexOf("tag=\"" + tag + "\"");
-            return at >= 0 && bars.Substring(at, bars.IndexOf('\n', at) - at).Contains(state);
-        }
-
         [Fact]
         public void ItemsFollowTheFeatureTableAndTheLogin()
         {
             using (Client client = new Client())
             using (Host host = new Host())
             {
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_CallHistory", "visible=true enabled=true")));
-                Assert.True(Shows(host, "CA_exp_CallComboBox", "visible=true enabled=true"));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallHistory", "visible=true enabled=true")));
+                Assert.True(host.Shows("CA_exp_CallComboBox", "visible=true enabled=true"));
 
                 client.Execute("logout");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_CallHistory", "visible=true enabled=false")));
-                Assert.True(Shows(host, "CA_exp_CallComboBox", "enabled=false"));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallHistory", "visible=true enabled=false")));
+                Assert.True(host.Shows("CA_exp_CallComboBox", "enabled=false"));
                 Assert.Equal("Log Out", UiThread.Run(() => ((ThisAddIn)host.AddIn).Controller.AccountManager.LoginStatus));
 
                 client.Execute("login");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_CallHistory", "visible=true enabled=true")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallHistory", "visible=true enabled=true")));
 
                 client.Execute("feature Call.CallHistory off");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_CallHistory", "visible=false")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallHistory", "visible=false")));
             }
         }
 
@@ -44,7 +37,7 @@ namespace Lorvolin.Tests
             using (Client client = new Client())
             using (Host host = new Host())
             {
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_Answer", "caption=\"Answer\" visible=true")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_Answer", "caption=\"Answer\" visible=true")));
                 string english = host.Execute("bars");
 
                 client.Execute("lang de");
@@ -57,18 +50,18 @@ namespace Lorvolin.Tests
                 Assert.True(UiThread.WaitFor(() => host.Execute("bars") == english));
             }
         }
-    
+
         [Fact]
         public void ClientStartedAfterTheHostIsConnectedAndItsLossMakesItemsUnavailable()
         {
             using (Host host = new Host())
             {
-                Assert.True(Shows(host, "CA_exp_Answer", "visible=false"));
+                Assert.True(host.Shows("CA_exp_Answer", "visible=false"));
                 using (Client client = new Client())
                 {
-                    Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_Answer", "visible=true enabled=true")));
+                    Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_Answer", "visible=true enabled=true")));
                 }
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_exp_Answer", "visible=false")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_Answer", "visible=false")));
             }
         }
 
@@ -96,8 +89,8 @@ namespace Lorvolin.Tests
                 host.Execute("mail vm@pbx \"Voice mail\" X-Mailer:NS1000 Caller-ID:0301234 attach:" + wav);
                 host.Execute("folder inbox");
                 host.Execute("open 1");
-                Assert.True(UiThread.WaitFor(() => Shows(host, "CA_ins_PlayBackWithPhone", "visible=true enabled=true")));
-                Assert.True(Shows(host, "CA_ins_ViewFax", "visible=false"));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_PlayBackWithPhone", "visible=true enabled=true")));
+                Assert.True(host.Shows("CA_ins_ViewFax", "visible=false"));
                 Assert.Contains("bar \"Unified Messaging\"", host.Execute("bars"));
 
                 host.Execute("click CA_ins_PlayBackWithPhone");

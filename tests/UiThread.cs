@@ -87,6 +87,14 @@ namespace Lorvolin.Tests
             return UiThread.Run(() => commands.Execute(commandLine));
         }
 
+        /// <summary>True when the active window's control with that tag has the given state, e.g. "visible=true enabled=true".</summary>
+        public bool Shows(string tag, string state)
+        {
+            string bars = Execute("bars");
+            int at = bars.IndexOf("tag=\"" + tag + "\"");
+            return at >= 0 && bars.Substring(at, bars.IndexOf('\n', at) - at).Contains(state);
+        }
+
         /// <summary>Runs the add-in's shutdown as the host does on quit, leaving the windows open to look at.</summary>
         public void StopAddIn()
         {
