@@ -51,6 +51,8 @@ namespace Lorvolin.Tests
                 Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "visible=true enabled=true")));
                 host.Execute("type CA_exp_CallComboBox 0301234");
                 Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging")));
+                // The ringing call opens its contact window; the dial box is in the main window.
+                Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("inspector")));
                 host.Execute("activate 1");
                 Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "items=[\"0301234\"]")));
             }
