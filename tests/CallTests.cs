@@ -43,19 +43,33 @@ namespace Lorvolin.Tests
         }
 
         [Fact]
-        public void DialBoxCallsTheNumberAndKeepsItInTheDialHistory()
+        public void DialBoxCallsTheNumberAndListsTheDialHistoryNewestFirst()
         {
             using (Client client = new Client())
             using (Host host = new Host())
             {
                 Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "visible=true enabled=true")));
-                host.Execute("type CA_exp_CallComboBox 0301234");
-                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging")));
+                host.Execute("type CA_exp_CallComboBox 111");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging to 111")));
                 // The ringing call opens its contact window; the dial box is in the main window.
                 Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("inspector")));
                 host.Execute("activate 1");
-                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "items=[\"0301234\"]")));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "items=[\"111\"]")));
+
+                host.Execute("type CA_exp_CallComboBox 222");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging to 222")));
+                host.Execute("activate 1");
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "items=[\"222\",\"111\"]")));
             }
+        }
+
+        /// <summary>The talking call is parked from its contact window, which stays on it.</summary>
+        private static void ParkTalkingCall(Client client, Host host)
+        {
+            Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_ParkCall", "visible=true enabled=true")));
+            host.Execute("click CA_ins_ParkCall");
+            Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"On Hold\"")));
+            Assert.Contains("(parked)", client.Execute("calls"));
         }
 
         [Fact]
@@ -73,12 +87,57 @@ namespace Lorvolin.Tests
                 host.Execute("click CA_ins_HoldCall");
                 Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("Talking")));
 
-                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_ParkCall", "visible=true enabled=true")));
-                host.Execute("click CA_ins_ParkCall");
-                Assert.True(UiThread.WaitFor(() => !client.Execute("calls").Contains("Talking")));
+                ParkTalkingCall(client, host);
                 host.Execute("activate 1");
                 host.Execute("click CA_exp_ParkRetrieve");
-                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("Talking")));
+
+                // The picked-up call continues under a new id; the contact window follows it.
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("call 2  Talking")));
+                host.Execute("activate 2");
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"Connected\"")));
+                host.Execute("click CA_ins_HoldCall");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("call 2  Hold")));
+            }
+        }
+
+        [Fact]
+        public void ParkedCallLeftInItsSlotRingsBackAsRecallAndIsAnswered()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                AnswerIncomingCall(client, host);
+                ParkTalkingCall(client, host);
+
+                client.Execute("recall");
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"Recall\"")));
+                Assert.DoesNotContain("window 3", host.Execute("windows"));
+                host.Execute("click CA_ins_Answer");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("call 2  Talking")));
+            }
+        }
+
+        [Fact]
+        public void TalkingAndHeldCallsJoinIntoAConferenceThatAHangUpEnds()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                AnswerIncomingCall(client, host);
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_HoldCall", "visible=true enabled=true")));
+                host.Execute("click CA_ins_HoldCall");
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"On Hold\"")));
+                host.Execute("activate 1");
+                host.Execute("type CA_exp_CallComboBox 0305678");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging")));
+                client.Execute("answer");
+
+                client.Execute("conference");
+                host.Execute("activate 2");
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"Connected\"")));
+                Assert.True(host.Shows("CA_ins_HoldCall", "visible=true enabled=false"));
+                host.Execute("click CA_ins_HangUpCall");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("no calls")));
             }
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using Lorvolin.CA.CommunicationAssistant;
+using PhoneClient;
 using Lorvolin.CA.OutlookIntegrationCommon.Connection;
 
 namespace Lorvolin.Tests

@@ -28,7 +28,7 @@ namespace Lorvolin.CA.OutlookIntegrationCommon.AddIn
         #endregion
 
         #region Public methods
-        /// <summary>A copy of the client's dial history, newest first.</summary>
+        /// <summary>A copy of the client's dial history, oldest first (the dial box lists it newest first).</summary>
         public List<string> GetDialedNumbers()
         {
             return new List<string>(dialedNumbers);
@@ -42,7 +42,7 @@ namespace Lorvolin.CA.OutlookIntegrationCommon.AddIn
             DebugLog.Instance.Exit(MethodBase.GetCurrentMethod());
         }
 
-        /// <summary>A copy of the client's transfer history, newest first.</summary>
+        /// <summary>A copy of the client's transfer history, oldest first (the transfer box lists it newest first).</summary>
         public List<string> GetTransferNumbers()
         {
             return new List<string>(transferNumbers);

@@ -54,9 +54,9 @@ namespace Lorvolin.CA.OutlookIntegrationDataContracts
         public const string Language = "Language";
         /// <summary>Text: the Web MC URL (empty when there is none).</summary>
         public const string WebMCUrl = "WebMCUrl";
-        /// <summary>Numbers: the dial history, newest first.</summary>
+        /// <summary>Numbers: the dial history, oldest first.</summary>
         public const string DialedNumbers = "DialedNumbers";
-        /// <summary>Numbers: the transfer history, newest first.</summary>
+        /// <summary>Numbers: the transfer history, oldest first.</summary>
         public const string TransferNumbers = "TransferNumbers";
         /// <summary>PresenceList: the statuses the user can choose.</summary>
         public const string PresenceList = "PresenceList";

@@ -1,8 +1,9 @@
-// Stand-in for the phone system's desktop client (the Communication Assistant that runs on the user's PC)
+// Stand-in for the phone system's desktop client (the "CA" that runs on the user's PC)
 // and for the PBX it drives. The add-in connects to it over TCP on 127.0.0.1 (port: LORVOLIN_CA_PORT, default
 // 47110) and exchanges ConnectorMessage lines with it. It keeps the PBX's state for one extension: login,
-// calls and their states, the buttons each state allows, park slots, call history, presence, the feature
-// table, the language, the Web MC URL and the dial and transfer histories. It carries out the add-in's
+// calls and their states, the buttons each state allows, park slots (a parked call stays the extension's call,
+// on hold, until it is picked up or rings back under a new id), conferences, call history, presence, the
+// feature table, the language, the Web MC URL and the dial and transfer histories. It carries out the add-in's
 // requests on that state and sends the results; typed commands play the far end and the client's user.
 using System;
 using System.Collections.Generic;
@@ -16,7 +17,7 @@ using System.Threading;
 using Lorvolin.CA.OutlookIntegrationCommon.Connection;
 using Lorvolin.CA.OutlookIntegrationDataContracts;
 
-namespace Lorvolin.CA.CommunicationAssistant
+namespace PhoneClient
 {
     /// <summary>
     /// The client and PBX state, the listening socket and the typed commands. Usable in-process:
@@ -32,6 +33,8 @@ namespace Lorvolin.CA.CommunicationAssistant
         private const string WebMCUrl = "http://127.0.0.1/WebMC/";
         private const int ParkSlotCount = 4;
         private const int NumberHistoryLength = 10;
+        /// <summary>How long a call waits in a park slot before it rings back at the extension (Recall).</summary>
+        private const int ParkRecallSeconds = 60;
 
         /// <summary>Every feature of the table, in the order the add-in's items use them.</summary>
         private static readonly string[] FeatureNames =
@@ -52,6 +55,8 @@ namespace Lorvolin.CA.CommunicationAssistant
             "  ring <number>               a call from <number> rings at the extension (asks Outlook for the caller's name)\n" +
             "  answer [id]                 the far end answers an outgoing call (default: the oldest ringing one)\n" +
             "  hangup [id]                 the far end hangs up (default: the talking call, else the oldest)\n" +
+            "  recall [id]                 a parked call rings back now (default: the one parked longest)\n" +
+            "  conference                  the talking call and a held one join into a conference\n" +
             "  calls                       list login, calls, park slots and presence\n" +
             "  presence <status> [message] set the own presence (" + "Available, Busy, Away, Meeting, Vacation" + ")\n" +
             "  feature [<name> on|off]     switch a feature of the table on or off (no arguments: list the table)\n" +
@@ -72,6 +77,9 @@ namespace Lorvolin.CA.CommunicationAssistant
             public bool Recording;
             public DateTime Started;
             public DateTime ParkedAt;
+            /// <summary>The call continues another one under this new id; its next update says so (IsCallIdChanged).</summary>
+            public bool IdChanged;
+            public Timer RecallTimer;
         }
 
         private sealed class HistoryEntry
@@ -242,6 +250,12 @@ namespace Lorvolin.CA.CommunicationAssistant
                 case "hangup":
                     FarEndHangsUp(argument);
                     break;
+                case "recall":
+                    RecallCommand(argument);
+                    break;
+                case "conference":
+                    Conference();
+                    break;
                 case "presence":
                     SetPresence(argument, words.Length > 2 ? string.Join(" ", words, 2, words.Length - 2) : null);
                     break;
@@ -323,7 +337,41 @@ namespace Lorvolin.CA.CommunicationAssistant
             {
                 Print(string.Format("{0} hung up call {1}", call.Number, call.Id));
                 EndCall(call, EndedOutcome(call));
+                List<PbxCall> conference = calls.Where(c => c.State == CallState.Conferenced).ToList();
+                if (conference.Count == 1)
+                {
+                    SetState(conference[0], CallState.Talking);
+                    Print(string.Format("call {0} with {1} is a plain call again", conference[0].Id, conference[0].Number));
+                }
             }
+        }
+
+        private void RecallCommand(string callId)
+        {
+            PbxCall parked = callId != null ? FindCall(callId) : parkSlots.Where(p => p != null).OrderBy(p => p.ParkedAt).FirstOrDefault();
+            if (parked == null || !IsParked(parked))
+            {
+                Print(callId != null ? "no parked call " + callId : "no call is parked");
+            }
+            else
+            {
+                Recall(parked);
+            }
+        }
+
+        /// <summary>The talking call and the held call that waited longest join into a conference.</summary>
+        private void Conference()
+        {
+            PbxCall talking = calls.FirstOrDefault(c => c.State == CallState.Talking);
+            PbxCall held = calls.FirstOrDefault(c => c.State == CallState.Hold && !IsParked(c));
+            if (talking == null || held == null)
+            {
+                Print("a conference needs a talking call and a held one");
+                return;
+            }
+            SetState(talking, CallState.Conferenced);
+            SetState(held, CallState.Conferenced);
+            Print(string.Format("calls {0} with {1} and {2} with {3} joined into a conference", talking.Id, talking.Number, held.Id, held.Number));
         }
 
         private void SetPresence(string status, string message)
@@ -417,14 +465,14 @@ namespace Lorvolin.CA.CommunicationAssistant
             }
             foreach (PbxCall call in calls)
             {
-                Print(string.Format("  call {0}  {1,-15} {2} {3}{4}", call.Id, call.State, call.Incoming ? "from" : "to",
-                    call.Number, call.Recording ? "  (recording to voice mail)" : string.Empty));
+                Print(string.Format("  call {0}  {1,-15} {2} {3}{4}{5}", call.Id, call.State, call.Incoming ? "from" : "to",
+                    call.Number, call.Recording ? "  (recording to voice mail)" : string.Empty, IsParked(call) ? "  (parked)" : string.Empty));
             }
             for (int slot = 0; slot < ParkSlotCount; slot++)
             {
                 if (parkSlots[slot] != null)
                 {
-                    Print(string.Format("  park slot {0}: call with {1} since {2:HH:mm:ss}", slot + 1, parkSlots[slot].Number, parkSlots[slot].ParkedAt));
+                    Print(string.Format("  park slot {0}: call {1} with {2} since {3:HH:mm:ss}", slot + 1, parkSlots[slot].Id, parkSlots[slot].Number, parkSlots[slot].ParkedAt));
                 }
             }
         }
@@ -487,7 +535,7 @@ namespace Lorvolin.CA.CommunicationAssistant
                     });
                     break;
                 case ConnectorCommand.RetrieveCall:
-                    WithCall(message.CallId, call => call.State == CallState.Hold, "Hold", call =>
+                    WithCall(message.CallId, call => call.State == CallState.Hold && !IsParked(call), "Hold", call =>
                     {
                         HoldTalkingCall(call);
                         SetState(call, CallState.Talking);
@@ -501,7 +549,7 @@ namespace Lorvolin.CA.CommunicationAssistant
                     ParkRetrieve();
                     break;
                 case ConnectorCommand.RedirectCall:
-                    WithCall(message.CallId, call => call.State == CallState.IncomingRinging, "IncomingRinging", call =>
+                    WithCall(message.CallId, IsRingingIn, "IncomingRinging or Recall", call =>
                     {
                         Print(string.Format("   call {0} from {1} redirected to {2}", call.Id, call.Number, RedirectDestination));
                         EndCall(call, "redirected to " + RedirectDestination);
@@ -516,7 +564,7 @@ namespace Lorvolin.CA.CommunicationAssistant
                     });
                     break;
                 case ConnectorCommand.TransferToVM:
-                    WithCall(message.CallId, call => call.State != CallState.OutgoingRinging, "ringing in, Talking or Hold", call =>
+                    WithCall(message.CallId, call => call.State != CallState.OutgoingRinging && !IsParked(call), "ringing in, Talking or Hold", call =>
                     {
                         Print(string.Format("   call {0} with {1} transferred to the voice mail of {2}", call.Id, call.Number, Extension));
                         EndCall(call, "transferred to voice mail");
@@ -572,8 +620,8 @@ namespace Lorvolin.CA.CommunicationAssistant
 
         private void AnswerCall(string callId)
         {
-            PbxCall call = string.IsNullOrEmpty(callId) ? calls.FirstOrDefault(c => c.State == CallState.IncomingRinging) : FindCall(callId);
-            if (call == null || call.State != CallState.IncomingRinging)
+            PbxCall call = string.IsNullOrEmpty(callId) ? calls.FirstOrDefault(IsRingingIn) : FindCall(callId);
+            if (call == null || !IsRingingIn(call))
             {
                 Print(string.IsNullOrEmpty(callId) ? "   refused: no call is ringing" : "   refused: call " + callId + " is not ringing in");
                 return;
@@ -586,8 +634,8 @@ namespace Lorvolin.CA.CommunicationAssistant
         private void HangUpCall(string callId)
         {
             PbxCall call = string.IsNullOrEmpty(callId)
-                ? calls.FirstOrDefault(c => c.State == CallState.Talking)
-                    ?? calls.FirstOrDefault(c => c.State == CallState.OutgoingRinging || c.State == CallState.IncomingRinging)
+                ? calls.FirstOrDefault(c => c.State == CallState.Talking || c.State == CallState.Conferenced)
+                    ?? calls.FirstOrDefault(c => c.State == CallState.OutgoingRinging || IsRingingIn(c))
                     ?? calls.FirstOrDefault()
                 : FindCall(callId);
             if (call == null)
@@ -595,8 +643,12 @@ namespace Lorvolin.CA.CommunicationAssistant
                 Print(string.IsNullOrEmpty(callId) ? "   refused: no call" : "   refused: no call " + callId);
                 return;
             }
-            Print(string.Format("   call {0} with {1} hung up", call.Id, call.Number));
-            EndCall(call, call.Incoming && !call.Answered ? "rejected" : EndedOutcome(call));
+            List<PbxCall> ended = call.State == CallState.Conferenced ? calls.Where(c => c.State == CallState.Conferenced).ToList() : new List<PbxCall> { call };
+            foreach (PbxCall endedCall in ended)
+            {
+                Print(string.Format("   call {0} with {1} hung up", endedCall.Id, endedCall.Number));
+                EndCall(endedCall, endedCall.Incoming && !endedCall.Answered ? "rejected" : EndedOutcome(endedCall));
+            }
         }
 
         private void ParkCall(PbxCall call)
@@ -608,9 +660,11 @@ namespace Lorvolin.CA.CommunicationAssistant
                 return;
             }
             call.ParkedAt = DateTime.Now;
+            call.Recording = false;
             parkSlots[slot] = call;
-            Print(string.Format("   call {0} with {1} parked in slot {2}", call.Id, call.Number, slot + 1));
-            RemoveCall(call);
+            call.RecallTimer = new Timer(state => { lock (sync) { if (IsParked(call)) Recall(call); } }, null, ParkRecallSeconds * 1000, Timeout.Infinite);
+            Print(string.Format("   call {0} with {1} parked in slot {2}; it rings back in {3} s", call.Id, call.Number, slot + 1, ParkRecallSeconds));
+            SetState(call, CallState.Hold);
         }
 
         private void ParkRetrieve()
@@ -621,13 +675,20 @@ namespace Lorvolin.CA.CommunicationAssistant
                 Print("   refused: no call is parked");
                 return;
             }
-            int slot = Array.IndexOf(parkSlots, parked);
-            parkSlots[slot] = null;
             HoldTalkingCall(null);
-            PbxCall call = NewCall(parked.Number, parked.Incoming, CallState.Talking);
-            call.Answered = true;
-            Print(string.Format("   call with {0} taken from park slot {1}: call {2} Talking", call.Number, slot + 1, call.Id));
+            PbxCall call = ContinueCall(parked, CallState.Talking);
+            Print(string.Format("   call {0} with {1} taken from park slot {2}: continues as call {3} Talking", parked.Id, call.Number, Array.IndexOf(parkSlots, parked) + 1, call.Id));
             SendCall(call);
+            RemoveCall(parked);
+        }
+
+        /// <summary>A call left in its park slot rings back at the extension under a new id.</summary>
+        private void Recall(PbxCall parked)
+        {
+            PbxCall call = ContinueCall(parked, CallState.Recall);
+            Print(string.Format("call {0} with {1} was left in park slot {2}: rings back as call {3} (Recall)", parked.Id, call.Number, Array.IndexOf(parkSlots, parked) + 1, call.Id));
+            SendCall(call);
+            RemoveCall(parked);
         }
 
         private void ShowCallHistory()
@@ -681,9 +742,29 @@ namespace Lorvolin.CA.CommunicationAssistant
             return calls.FirstOrDefault(c => c.Id == callId);
         }
 
-        private static bool IsConnected(PbxCall call)
+        private bool IsConnected(PbxCall call)
         {
-            return call.State == CallState.Talking || call.State == CallState.Hold;
+            return (call.State == CallState.Talking || call.State == CallState.Hold) && !IsParked(call);
+        }
+
+        private static bool IsRingingIn(PbxCall call)
+        {
+            return call.State == CallState.IncomingRinging || call.State == CallState.Recall;
+        }
+
+        private bool IsParked(PbxCall call)
+        {
+            return Array.IndexOf(parkSlots, call) >= 0;
+        }
+
+        /// <summary>The same conversation under a new id (picked up from a park slot, or ringing back).</summary>
+        private PbxCall ContinueCall(PbxCall previous, string state)
+        {
+            PbxCall call = NewCall(previous.Number, previous.Incoming, state);
+            call.Answered = previous.Answered;
+            call.Started = previous.Started;
+            call.IdChanged = true;
+            return call;
         }
 
         /// <summary>Runs the action on the call with the id when its state fits, else prints why not.</summary>
@@ -707,7 +788,7 @@ namespace Lorvolin.CA.CommunicationAssistant
         /// <summary>One call talks at a time: the talking call (other than except) goes on hold.</summary>
         private void HoldTalkingCall(PbxCall except)
         {
-            foreach (PbxCall call in calls.Where(c => c != except && c.State == CallState.Talking).ToList())
+            foreach (PbxCall call in calls.Where(c => c != except && (c.State == CallState.Talking || c.State == CallState.Conferenced)).ToList())
             {
                 SetState(call, CallState.Hold);
                 Print(string.Format("   call {0} with {1} put on hold", call.Id, call.Number));
@@ -740,25 +821,31 @@ namespace Lorvolin.CA.CommunicationAssistant
             RemoveCall(call);
         }
 
-        /// <summary>The call leaves the extension (ended or parked): the add-in gets it as Idle.</summary>
+        /// <summary>The call leaves the extension (ended, or continued under a new id); it leaves its park slot: the add-in gets it as Idle.</summary>
         private void RemoveCall(PbxCall call)
         {
+            if (IsParked(call))
+            {
+                parkSlots[Array.IndexOf(parkSlots, call)] = null;
+                call.RecallTimer.Dispose();
+            }
             calls.Remove(call);
             call.State = CallState.Idle;
             call.Recording = false;
             SendCall(call);
         }
 
+        /// <summary>The histories are kept oldest first (the add-in's boxes list them newest first); the oldest go past the length.</summary>
         private static void AddToHistory(List<string> history, string number)
         {
             number = (number ?? string.Empty).Trim();
             if (number.Length > 0)
             {
                 history.Remove(number);
-                history.Insert(0, number);
+                history.Add(number);
                 if (history.Count > NumberHistoryLength)
                 {
-                    history.RemoveRange(NumberHistoryLength, history.Count - NumberHistoryLength);
+                    history.RemoveRange(0, history.Count - NumberHistoryLength);
                 }
             }
         }
@@ -781,30 +868,34 @@ namespace Lorvolin.CA.CommunicationAssistant
                 || featureName == "NS1000.PlayBackWithPhone";
         }
 
-        /// <summary>The call as the add-in sees it, with the buttons its state allows.</summary>
-        private static CallControlInfo ToCallControlInfo(PbxCall call)
+        /// <summary>
+        /// The call as the add-in sees it, with the buttons its state allows; a parked call can only be hung up
+        /// (or given a memo) from its window. The first update of a call that continues another says so.
+        /// </summary>
+        private CallControlInfo ToCallControlInfo(PbxCall call)
         {
-            CallControlInfo info = new CallControlInfo { CallId = call.Id, CallerNumber = call.Number, CallStatus = call.State };
+            CallControlInfo info = new CallControlInfo { CallId = call.Id, CallerNumber = call.Number, CallStatus = call.State, IsCallIdChanged = call.IdChanged };
             Action<CallControlButtonType, bool, bool> set = (button, visible, enabled) =>
                 info.CallControlButton[button] = new CallControlButtonState { Visible = visible, Enabled = visible && enabled };
 
-            bool incomingRinging = call.State == CallState.IncomingRinging;
+            bool ringingIn = IsRingingIn(call);
             bool talking = call.State == CallState.Talking;
             bool hold = call.State == CallState.Hold;
             bool active = call.State != CallState.Idle;
+            bool onPhone = active && !IsParked(call);
 
             set(CallControlButtonType.Status, active, active);
-            set(CallControlButtonType.Answer, active, incomingRinging);
+            set(CallControlButtonType.Answer, onPhone, ringingIn);
             set(CallControlButtonType.HangUp, active, active);
-            set(CallControlButtonType.Redirect_Direct, active, incomingRinging);
+            set(CallControlButtonType.Redirect_Direct, onPhone, ringingIn);
             set(CallControlButtonType.Memo, active, active);
-            set(CallControlButtonType.Hold, active && !hold, talking);
-            set(CallControlButtonType.Retrieve, hold, hold);
-            set(CallControlButtonType.Park, active, talking || hold);
-            set(CallControlButtonType.IN_TRANSFER, active, talking || hold);
-            set(CallControlButtonType.TransferToVM, active, incomingRinging || talking || hold);
-            set(CallControlButtonType.RecordToVM, active && !call.Recording, talking);
-            set(CallControlButtonType.StopRecordToVM, active && call.Recording, talking || hold);
+            set(CallControlButtonType.Hold, onPhone && !hold, talking);
+            set(CallControlButtonType.Retrieve, onPhone && hold, hold);
+            set(CallControlButtonType.Park, onPhone, talking || hold);
+            set(CallControlButtonType.IN_TRANSFER, onPhone, talking || hold);
+            set(CallControlButtonType.TransferToVM, onPhone, ringingIn || talking || hold);
+            set(CallControlButtonType.RecordToVM, onPhone && !call.Recording, talking);
+            set(CallControlButtonType.StopRecordToVM, onPhone && call.Recording, talking || hold);
             return info;
         }
         #endregion
@@ -918,6 +1009,7 @@ namespace Lorvolin.CA.CommunicationAssistant
         private void SendCall(PbxCall call)
         {
             Send(new ConnectorMessage { Command = ConnectorCommand.CallUpdate, Call = ToCallControlInfo(call) });
+            call.IdChanged = false;
         }
 
         /// <summary>Sends to the add-in (called under sync); false when none is connected.</summary>

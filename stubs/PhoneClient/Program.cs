@@ -1,10 +1,10 @@
 // Stand-in for the phone system's desktop client and the PBX (see PhoneSystem.cs): the console program.
-// Usage: mono CommunicationAssistant.exe   (port: LORVOLIN_CA_PORT, default 47110); then type "help".
+// Usage: mono PhoneClient.exe   (port: LORVOLIN_CA_PORT, default 47110); then type "help".
 using System;
 using System.Threading;
 using Lorvolin.CA.OutlookIntegrationCommon.Connection;
 
-namespace Lorvolin.CA.CommunicationAssistant
+namespace PhoneClient
 {
     public static class Program
     {
