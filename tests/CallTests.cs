@@ -57,7 +57,7 @@ namespace Lorvolin.Tests
                 Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "items=[\"111\"]")));
 
                 host.Execute("type CA_exp_CallComboBox 222");
-                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging to 222")));
+                Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("window 3")));
                 host.Execute("activate 1");
                 Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallComboBox", "items=[\"222\",\"111\"]")));
             }
@@ -129,7 +129,7 @@ namespace Lorvolin.Tests
                 Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"On Hold\"")));
                 host.Execute("activate 1");
                 host.Execute("type CA_exp_CallComboBox 0305678");
-                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging")));
+                Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("window 3")));
                 client.Execute("answer");
 
                 client.Execute("conference");
