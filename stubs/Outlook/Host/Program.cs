@@ -19,12 +19,19 @@ namespace OutlookHost
         private static readonly object OutputLock = new object();
 
         /// <summary>
-        /// Usage: Outlook.exe [path/to/add-in.dll]; default: Lorvolin.CA.OutlookIntegration2003.dll
-        /// beside Outlook.exe. Without a loadable add-in the host runs on (for trying the commands).
+        /// Usage: Outlook.exe [--commands file] [path/to/add-in.dll]; the file's commands run before
+        /// the add-in loads. Default add-in: Lorvolin.CA.OutlookIntegration2003.dll beside
+        /// Outlook.exe. Without a loadable add-in the host runs on (for trying the commands).
         /// </summary>
         [STAThread]
         private static int Main(string[] args)
         {
+            string commandFile = null;
+            if (args.Length > 1 && args[0] == "--commands")
+            {
+                commandFile = args[1];
+                args = args.Skip(2).ToArray();
+            }
             string addInPath = args.Length > 0
                 ? args[0]
                 : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Lorvolin.CA.OutlookIntegration2003.dll");
@@ -39,7 +46,7 @@ namespace OutlookHost
 
             uiThread.BeginInvoke(new MethodInvoker(delegate
             {
-                Print(commands.Start(addInPath));
+                Print(commands.Start(addInPath, commandFile));
                 Thread reader = new Thread(() => ReadCommands(commands, uiThread));
                 reader.IsBackground = true;
                 reader.Start();

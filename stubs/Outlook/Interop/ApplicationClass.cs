@@ -24,11 +24,12 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>Open windows, the most recently activated first.</summary>
         private readonly List<object> recentWindows = new List<object>();
         private int inspectorSlot;
+        private int explorerSlot;
 
         public ApplicationClass()
         {
             session = new NameSpaceClass(this);
-            ExplorerClass main = new ExplorerClass(this, session.Inbox, 0);
+            ExplorerClass main = new ExplorerClass(this, session.Inbox, explorerSlot++);
             explorers.List.Add(main);
             recentWindows.Add(main);
         }
@@ -173,6 +174,24 @@ namespace Microsoft.Office.Interop.Outlook
             inspectors.RaiseNewInspector(inspector);
         }
 
+        /// <summary>
+        /// Opens another main window showing the folder: NewExplorer, then the window becomes the
+        /// active one (Activate).
+        /// </summary>
+        internal ExplorerClass OpenExplorer(MAPIFolder folder)
+        {
+            ExplorerClass explorer;
+            lock (HostEvents.Sync)
+            {
+                explorer = new ExplorerClass(this, (MAPIFolderClass)folder, explorerSlot++);
+                explorers.List.Add(explorer);
+                recentWindows.Add(explorer);
+            }
+            explorers.RaiseNewExplorer(explorer);
+            ActivateWindow(explorer);
+            return explorer;
+        }
+
         /// <summary>Removes a closed window; the window used before it becomes active again.</summary>
         internal void WindowClosed(object window)
         {
@@ -212,10 +231,17 @@ namespace Microsoft.Office.Interop.Outlook
         }
     }
 
-    /// <summary>The MAPI session: one store holding the Inbox and Contacts folders.</summary>
+    /// <summary>
+    /// The MAPI session: one store holding the Inbox and Contacts folders, and the Exchange
+    /// server's address book (Global Address List) of users and server distribution lists.
+    /// </summary>
     public class NameSpaceClass : NameSpace
     {
+        /// <summary>The start of the X.500 addresses of the Exchange organisation's recipients.</summary>
+        private const string RecipientsContainer = "/o=Example/ou=First Administrative Group/cn=Recipients/cn=";
+
         private readonly ApplicationClass app;
+        private readonly List<AddressEntryClass> addressBook = new List<AddressEntryClass>();
 
         internal NameSpaceClass(ApplicationClass app)
         {
@@ -263,6 +289,36 @@ namespace Microsoft.Office.Interop.Outlook
         public Recipient CreateRecipient(string RecipientName)
         {
             return new RecipientClass(app, RecipientName);
+        }
+
+        /// <summary>
+        /// Adds an Exchange user (members null) or a server distribution list of address book
+        /// entries; its address is an X.500 one of type "EX" made from the alias.
+        /// </summary>
+        internal AddressEntryClass AddAddressEntry(string name, string alias, string smtpAddress, IEnumerable<AddressEntry> members)
+        {
+            string address = RecipientsContainer + alias;
+            lock (HostEvents.Sync)
+            {
+                if (FindAddressEntry(name) != null || FindAddressEntry(address) != null)
+                {
+                    throw new ArgumentException("The address book already has " + name + " or " + address);
+                }
+                AddressEntryClass entry = new AddressEntryClass(app, name, address, "EX", smtpAddress,
+                    members == null ? null : new AddressEntriesClass(members));
+                addressBook.Add(entry);
+                return entry;
+            }
+        }
+
+        /// <summary>The address book entry with that name or X.500 address; null when none.</summary>
+        internal AddressEntryClass FindAddressEntry(string nameOrAddress)
+        {
+            lock (HostEvents.Sync)
+            {
+                return addressBook.FirstOrDefault(e => string.Equals(e.Name, nameOrAddress, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(e.Address, nameOrAddress, StringComparison.OrdinalIgnoreCase));
+            }
         }
     }
 
@@ -406,6 +462,11 @@ namespace Microsoft.Office.Interop.Outlook
             {
                 return List.ToArray().GetEnumerator();
             }
+        }
+
+        internal void RaiseNewExplorer(ExplorerClass explorer)
+        {
+            HostEvents.Raise(NewExplorer, explorer);
         }
     }
 

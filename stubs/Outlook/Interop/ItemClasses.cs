@@ -552,8 +552,9 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     /// <summary>
-    /// A recipient. Resolve() finds the name (full name, file-as name or e-mail address) among
-    /// the contacts, or takes an SMTP address ("a@b" or "Name &lt;a@b&gt;") as it is.
+    /// A recipient. Resolve() finds the name (name or X.500 address) in the session's address
+    /// book, else (full name, file-as name or e-mail address) among the contacts, or takes an SMTP
+    /// address ("a@b" or "Name &lt;a@b&gt;") as it is.
     /// </summary>
     public class RecipientClass : Recipient
     {
@@ -587,12 +588,12 @@ namespace Microsoft.Office.Interop.Outlook
 
         public int Type { get; set; }
 
-        /// <summary>Always a single address: there are no server distribution lists here.</summary>
+        /// <summary>olDistList for a server distribution list of the address book, else olUser.</summary>
         public OlDisplayType DisplayType
         {
             get
             {
-                return OlDisplayType.olUser;
+                return entry != null && entry.Members != null ? OlDisplayType.olDistList : OlDisplayType.olUser;
             }
         }
 
@@ -618,6 +619,12 @@ namespace Microsoft.Office.Interop.Outlook
             {
                 return true;
             }
+            entry = app.SessionClass.FindAddressEntry(Name);
+            if (entry != null)
+            {
+                Name = entry.Name;
+                return true;
+            }
             foreach (ContactItemClass contact in app.SessionClass.Contacts.ItemsClass.Snapshot().OfType<ContactItemClass>())
             {
                 string[] emails = { contact.Email1Address, contact.Email2Address, contact.Email3Address };
@@ -630,7 +637,7 @@ namespace Microsoft.Office.Interop.Outlook
                 if (matched != null)
                 {
                     Name = contact.FullName;
-                    entry = new AddressEntryClass(app, contact.FullName, matched);
+                    entry = app.SessionClass.FindAddressEntry(matched) ?? new AddressEntryClass(app, contact.FullName, matched);
                     return true;
                 }
             }
@@ -647,16 +654,29 @@ namespace Microsoft.Office.Interop.Outlook
         }
     }
 
+    /// <summary>
+    /// An address: an SMTP one, or an entry of the session's address book (an Exchange user or a
+    /// server distribution list, type "EX" with an X.500 address), which the host adds.
+    /// </summary>
     public class AddressEntryClass : AddressEntry
     {
         private readonly ApplicationClass app;
+        private readonly AddressEntriesClass members;
 
         internal AddressEntryClass(ApplicationClass app, string name, string address)
+            : this(app, name, address, "SMTP", address, null)
+        {
+        }
+
+        /// <param name="members">the members of a server distribution list; null for a user</param>
+        internal AddressEntryClass(ApplicationClass app, string name, string address, string type, string smtpAddress, AddressEntriesClass members)
         {
             this.app = app;
             Name = name;
             Address = address;
-            Type = "SMTP";
+            Type = type;
+            SmtpAddress = smtpAddress;
+            this.members = members;
         }
 
         public Application Application
@@ -675,17 +695,51 @@ namespace Microsoft.Office.Interop.Outlook
         {
             get
             {
-                return null;
+                return members;
             }
         }
 
-        /// <summary>Answers PR_SMTP_ADDRESS.</summary>
+        /// <summary>Answers PR_SMTP_ADDRESS (a server distribution list has none here).</summary>
         public object MAPIOBJECT
         {
             get
             {
-                return new MapiPropObject(null, Address);
+                return new MapiPropObject(null, SmtpAddress);
             }
+        }
+
+        internal string SmtpAddress { get; private set; }
+    }
+
+    /// <summary>The members of a server distribution list.</summary>
+    public class AddressEntriesClass : AddressEntries
+    {
+        private readonly AddressEntry[] entries;
+
+        internal AddressEntriesClass(IEnumerable<AddressEntry> entries)
+        {
+            this.entries = entries.ToArray();
+        }
+
+        public int Count
+        {
+            get
+            {
+                return entries.Length;
+            }
+        }
+
+        public AddressEntry this[object Index]
+        {
+            get
+            {
+                return entries[Convert.ToInt32(Index) - 1];
+            }
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return entries.GetEnumerator();
         }
     }
 

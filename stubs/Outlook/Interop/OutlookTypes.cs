@@ -336,7 +336,7 @@ namespace Microsoft.Office.Interop.Outlook
         Application Application { get; }
         string Name { get; }
         string Address { get; }
-        /// <summary>The address type, "SMTP" here.</summary>
+        /// <summary>The address type: "SMTP", or "EX" for an entry of the Exchange address book.</summary>
         string Type { get; }
         /// <summary>The members of a distribution list; null for a single address.</summary>
         AddressEntries Members { get; }
