@@ -91,6 +91,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     base.Deinitialize();
                     this.presenceMenu.ClearAll();
                     this.presenceMenu.ResetController();
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.PresenceManager.OwnPresenceStatusUpdated -= OwnPresenceStatusUpdated;
 
                     // Clearing the button lets a later Initialize create a new one.
                     button = null;
