@@ -135,5 +135,24 @@ namespace Lorvolin.Tests
                 Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("OutgoingRinging")));
             }
         }
+
+        [Fact]
+        public void CallHistoryWindowGetsTheOutlookNamesOfItsNumbers()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                host.Execute("contact \"Erika Mustermann\" 0301234");
+                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
+                client.Execute("ring 0301234");
+                Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("inspector \"Erika Mustermann - Contact\"")));
+                client.Execute("hangup");
+
+                host.Execute("activate 1");
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_CallHistory", "visible=true enabled=true")));
+                host.Execute("click CA_exp_CallHistory");
+                Assert.True(UiThread.WaitFor(() => client.PhoneSystem.WaitForOutput("0301234 (Erika Mustermann): missed", 0)));
+            }
+        }
     }
 }

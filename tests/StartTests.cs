@@ -1,10 +1,12 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
 namespace Lorvolin.Tests
 {
     /// <summary>
-    /// The host loads the add-in and starts ThisAddIn as Outlook would, with no phone system client running.
+    /// The host loads the add-in and starts ThisAddIn as Outlook would (with no phone system client running unless
+    /// a test starts one); main windows opened later.
     /// </summary>
     public class StartTests
     {
@@ -33,6 +35,44 @@ namespace Lorvolin.Tests
 
                 host.StopAddIn();
                 Assert.DoesNotContain("Lorvolin PBX", host.Execute("bars"));
+            }
+        }
+
+        [Fact]
+        public void MoreThan5000ContactsAtStartShowTheRetrievingBoxThenTheWarning()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllLines(file, Enumerable.Range(1, 5001).Select(i => "contact \"Contact " + i + "\" 0300" + i));
+                using (Host host = new Host(file))
+                {
+                    Assert.Contains("Retrieving Outlook contacts", host.StartOutput);
+                    Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("More than 5000 Outlook contacts")));
+                    host.Execute("press OK");
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ASecondMainWindowGetsItsOwnToolbarAndOneOpenedAfterItClosedFollowsThePresence()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
+                Assert.Contains("window 2 explorer \"Contacts - Microsoft Outlook\"", host.Execute("explorer contacts"));
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_PresenceSettingsItem", "caption=\"Available\" visible=true")));
+
+                host.Execute("close");
+                Assert.StartsWith("window 1 explorer \"Inbox - Microsoft Outlook\" active\n", host.Execute("windows"));
+                host.Execute("explorer");
+                client.Execute("presence Away");
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_PresenceSettingsItem", "caption=\"Away\"")));
             }
         }
     }

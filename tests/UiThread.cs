@@ -68,11 +68,12 @@ namespace Lorvolin.Tests
     {
         private readonly HostCommands commands;
 
-        public Host()
+        /// <param name="commandFile">host commands run before the add-in loads (Outlook.exe --commands)</param>
+        public Host(string commandFile = null)
         {
             commands = UiThread.Run(() => new HostCommands(new ApplicationClass()));
             string addIn = typeof(Lorvolin.CA.OutlookIntegration2003.ThisAddIn).Assembly.Location;
-            StartOutput = UiThread.Run(() => commands.Start(addIn));
+            StartOutput = UiThread.Run(() => commands.Start(addIn, commandFile));
         }
 
         public string StartOutput { get; }
