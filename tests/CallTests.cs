@@ -123,12 +123,7 @@ namespace Lorvolin.Tests
             using (Client client = new Client())
             using (Host host = new Host())
             {
-                host.Execute("contact \"Erika Mustermann\" 0301234 erika@example.com");
-                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
-                host.Execute("select-contact \"Erika Mustermann\"");
-                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_Contact", "visible=true enabled=true")));
-
-                host.Execute("click CA_exp_Contact");
+                ContactTests.OpenTheContactMenuOfASelectedContact(client, host);
                 string menu = host.Execute("menu");
                 string call = menu.Split('\n').First(line => line.Contains("0301234")).Split('"')[1];
                 host.Execute("menuclick \"" + call + "\"");

@@ -8,6 +8,16 @@ namespace Lorvolin.Tests
     /// </summary>
     public class ContactTests
     {
+        /// <summary>Erika Mustermann (0301234, erika@example.com) is selected and the main window's contact menu opened.</summary>
+        internal static void OpenTheContactMenuOfASelectedContact(Client client, Host host)
+        {
+            host.Execute("contact \"Erika Mustermann\" 0301234 erika@example.com");
+            Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
+            host.Execute("select-contact \"Erika Mustermann\"");
+            Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_Contact", "visible=true enabled=true")));
+            host.Execute("click CA_exp_Contact");
+        }
+
         [Fact]
         public void MemoryListFollowsAChangedAndADeletedContact()
         {
@@ -39,12 +49,7 @@ namespace Lorvolin.Tests
             using (Client client = new Client())
             using (Host host = new Host())
             {
-                host.Execute("contact \"Erika Mustermann\" 0301234 erika@example.com");
-                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
-                host.Execute("select-contact \"Erika Mustermann\"");
-                Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_Contact", "visible=true enabled=true")));
-
-                host.Execute("click CA_exp_Contact");
+                OpenTheContactMenuOfASelectedContact(client, host);
                 host.Execute("menuclick \"Send E-mail: erika@example.com\"");
                 Assert.Contains("recipients=[to:\"Erika Mustermann <erika@example.com>\"]", host.Execute("windows"));
             }
