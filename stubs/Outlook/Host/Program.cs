@@ -1,6 +1,7 @@
-// Stand-in for the host program Outlook 2003: creates the Application (Inbox, Contacts, main explorer), loads the
-// add-in as VSTO does, runs the WinForms message loop on its main thread and takes typed commands from standard
-// input, each run on that thread (see HostCommands for the commands and the output format).
+// Stand-in for the host program Outlook 2003: creates the Application (Inbox, Contacts, main explorer), runs an
+// optional file of host commands, loads the add-in as VSTO does, runs the WinForms message loop on its main
+// thread and takes typed commands from standard input, each run on that thread (see HostCommands for the
+// commands and the output format).
 using System;
 using System.IO;
 using System.Linq;

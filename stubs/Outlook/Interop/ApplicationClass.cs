@@ -1,5 +1,5 @@
 // Stand-in for Outlook 2003's object model: the application, its session (one store with an Inbox and a
-// Contacts folder), folders and their Items, and the windows (explorers and inspectors), behaving as Outlook
+// Contacts folder, and an Exchange address book), folders and their Items, and the windows (explorers and inspectors), behaving as Outlook
 // does for what the add-in relies on. Objects are managed, not COM: Marshal.ReleaseComObject throws on them.
 using System;
 using System.Collections;
