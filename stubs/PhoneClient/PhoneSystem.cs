@@ -348,7 +348,7 @@ namespace PhoneClient
 
         private void RecallCommand(string callId)
         {
-            PbxCall parked = callId != null ? FindCall(callId) : parkSlots.Where(p => p != null).OrderBy(p => p.ParkedAt).FirstOrDefault();
+            PbxCall parked = callId != null ? FindCall(callId) : LongestParked();
             if (parked == null || !IsParked(parked))
             {
                 Print(callId != null ? "no parked call " + callId : "no call is parked");
@@ -669,7 +669,7 @@ namespace PhoneClient
 
         private void ParkRetrieve()
         {
-            PbxCall parked = parkSlots.Where(p => p != null).OrderBy(p => p.ParkedAt).FirstOrDefault();
+            PbxCall parked = LongestParked();
             if (parked == null)
             {
                 Print("   refused: no call is parked");
@@ -757,6 +757,12 @@ namespace PhoneClient
             return Array.IndexOf(parkSlots, call) >= 0;
         }
 
+        /// <summary>The call that has waited longest in a park slot, or null.</summary>
+        private PbxCall LongestParked()
+        {
+            return parkSlots.Where(p => p != null).OrderBy(p => p.ParkedAt).FirstOrDefault();
+        }
+
         /// <summary>The same conversation under a new id (picked up from a park slot, or ringing back).</summary>
         private PbxCall ContinueCall(PbxCall previous, string state)
         {
@@ -824,9 +830,10 @@ namespace PhoneClient
         /// <summary>The call leaves the extension (ended, or continued under a new id); it leaves its park slot: the add-in gets it as Idle.</summary>
         private void RemoveCall(PbxCall call)
         {
-            if (IsParked(call))
+            int slot = Array.IndexOf(parkSlots, call);
+            if (slot >= 0)
             {
-                parkSlots[Array.IndexOf(parkSlots, call)] = null;
+                parkSlots[slot] = null;
                 call.RecallTimer.Dispose();
             }
             calls.Remove(call);
