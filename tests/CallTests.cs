@@ -72,6 +72,18 @@ namespace Lorvolin.Tests
             Assert.Contains("(parked)", client.Execute("calls"));
         }
 
+        /// <summary>
+        /// The parked call is picked up from the main window; it continues under a new id, and its contact window
+        /// follows it.
+        /// </summary>
+        private static void PickUpParkedCall(Host host, int window)
+        {
+            host.Execute("activate 1");
+            host.Execute("click CA_exp_ParkRetrieve");
+            host.Execute("activate " + window);
+            Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"Connected\"")));
+        }
+
         [Fact]
         public void HeldCallIsRetrievedAndParkedCallIsPickedUpAgain()
         {
@@ -88,15 +100,33 @@ namespace Lorvolin.Tests
                 Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("Talking")));
 
                 ParkTalkingCall(client, host);
-                host.Execute("activate 1");
-                host.Execute("click CA_exp_ParkRetrieve");
-
-                // The picked-up call continues under a new id; the contact window follows it.
-                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("call 2  Talking")));
-                host.Execute("activate 2");
-                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"Connected\"")));
+                PickUpParkedCall(host, 2);
+                Assert.Contains("call 2  Talking", client.Execute("calls"));
                 host.Execute("click CA_ins_HoldCall");
                 Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("call 2  Hold")));
+            }
+        }
+
+        [Fact]
+        public void ContactWindowOfAnEndedCallDoesNotTakeOverACallPickedUpFromPark()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                AnswerIncomingCall(client, host);
+                Assert.True(UiThread.WaitFor(() => host.Shows("CA_ins_CallStatus", "caption=\"Connected\"")));
+                client.Execute("hangup");
+                Assert.True(UiThread.WaitFor(() => client.Execute("calls").Contains("no calls")));
+
+                client.Execute("ring 0305678");
+                Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("window 3") && host.Shows("CA_ins_Answer", "visible=true enabled=true")));
+                host.Execute("click CA_ins_Answer");
+                ParkTalkingCall(client, host);
+                PickUpParkedCall(host, 3);
+
+                // The first call's window keeps no controls for the picked-up call.
+                host.Execute("activate 2");
+                Assert.True(host.Shows("CA_ins_HangUpCall", "visible=false"));
             }
         }
 

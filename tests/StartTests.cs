@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -73,6 +74,37 @@ namespace Lorvolin.Tests
                 host.Execute("explorer");
                 client.Execute("presence Away");
                 Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_PresenceSettingsItem", "caption=\"Away\"")));
+            }
+        }
+
+        [Fact]
+        public void AClosedMainWindowsToolbarNoLongerHandlesCallUpdatesAndLogin()
+        {
+            using (Client client = new Client())
+            using (Host host = new Host())
+            {
+                Assert.True(client.PhoneSystem.WaitForOutput("add-in connected", 10000));
+                host.Execute("explorer contacts");
+                host.Execute("close");
+
+                TextWriter standardError = Console.Error;
+                StringWriter errors = new StringWriter();
+                Console.SetError(errors);
+                try
+                {
+                    client.Execute("ring 0301234");
+                    client.Execute("logout");
+                    client.Execute("login");
+                    // The presence comes after the login, so its caption tells that the login was handled.
+                    client.Execute("presence Away");
+                    host.Execute("activate 1");
+                    Assert.True(UiThread.WaitFor(() => host.Shows("CA_exp_PresenceSettingsItem", "caption=\"Away\"")));
+                }
+                finally
+                {
+                    Console.SetError(standardError);
+                }
+                Assert.DoesNotContain("Object reference", errors.ToString());
             }
         }
     }

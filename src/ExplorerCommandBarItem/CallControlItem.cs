@@ -87,6 +87,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     base.Deinitialize();
                     this.callMenu.ClearAll();
                     this.callMenu.ResetController();
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.CallManager.CallAvailabilityUpdated -= CallManagerCallAvailabiltyUpdated;
                     this.button = null;
                 }
             }

@@ -77,6 +77,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                 if (this.comboBox != null)
                 {
                     base.Deinitialize();
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.AccountManager.LoginStatusChanged -= AccountManagerLoginStatusChanged;
+                    this.CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.SettingsManager.DialedNumbersUpdated -= SettingsManagerDialedNumbersUpdated;
                     this.comboBox = null;
                 }
                 this.timerDialClear.Stop();

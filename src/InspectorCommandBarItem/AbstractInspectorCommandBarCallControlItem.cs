@@ -14,7 +14,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem
     /// <summary>
     /// Base for the items of the call-control toolbar. The item follows the call the window was
     /// activated for (WrappedInspector.ActivateCallControlRequest) and its updates; it is shown and
-    /// enabled as that call's state allows for the item's button type. A logout drops the call.
+    /// enabled as that call's state allows for the item's button type. A logout, or the call reaching
+    /// "Idle", drops the call.
     /// </summary>
     public abstract class AbstractInspectorCommandBarCallControlItem : AbstractInspectorCommandBarItem
     {
@@ -200,7 +201,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem
 
         /// <summary>
         /// Updates of the followed call (also when its id changed) replace the stored call; the
-        /// item is refreshed when the data differs.
+        /// item is refreshed when the data differs. A call that reached "Idle" is dropped, so no
+        /// later call is taken over.
         /// </summary>
         private void OnCallControlCommandReceived(CallControlInfo callControlInfo)
         {
@@ -211,7 +213,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem
                 if ((string.Compare(callControlInfo.CallId, currentCallControlInfo.CallId) == 0) || callControlInfo.IsCallIdChanged)
                 {
                     bool isUpdated = (callControlInfo.CompareTo(currentCallControlInfo) != 0);
-                    currentCallControlInfo = callControlInfo;
+                    currentCallControlInfo = (callControlInfo.CallStatus == "Idle") ? null : callControlInfo;
                     if (isUpdated)
                     {
                         UpdateAvailability();
