@@ -49,7 +49,7 @@ namespace Lorvolin.Tests
                 using (Host host = new Host(file))
                 {
                     Assert.Contains("Retrieving Outlook contacts", host.StartOutput);
-                    Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("More than 5000 Outlook contacts")));
+                    Assert.True(UiThread.WaitFor(() => host.Execute("windows").Contains("The limit of 5000 Outlook contacts was reached")));
                     host.Execute("press OK");
                 }
             }

@@ -199,7 +199,7 @@ namespace Lorvolin.CA.OutlookIntegrationCommon.Language
 
                     { "InfoMessage.Category", "Information" },
                     { "InfoMessage.RetrievingContact", "Retrieving Outlook contacts. Please wait..." },
-                    { "InfoMessage.ContactLimitReached", "More than 5000 Outlook contacts were found. Only the first 5000 are used to look up callers." },
+                    { "InfoMessage.ContactLimitReached", "The limit of 5000 Outlook contacts was reached. Only the first 5000 are used to look up callers." },
 
                     { "ErrorMessage.Category", "Error" },
                     { "ErrorMessage.ErrorFailedToPlaySound", "The voice message could not be played." },
@@ -262,7 +262,7 @@ namespace Lorvolin.CA.OutlookIntegrationCommon.Language
 
                     { "InfoMessage.Category", "Information" },
                     { "InfoMessage.RetrievingContact", "Outlook-Kontakte werden geladen. Bitte warten..." },
-                    { "InfoMessage.ContactLimitReached", "Es wurden mehr als 5000 Outlook-Kontakte gefunden. Nur die ersten 5000 werden zur Anruferkennung verwendet." },
+                    { "InfoMessage.ContactLimitReached", "Die Grenze von 5000 Outlook-Kontakten wurde erreicht. Nur die ersten 5000 werden zur Anruferkennung verwendet." },
 
                     { "ErrorMessage.Category", "Fehler" },
                     { "ErrorMessage.ErrorFailedToPlaySound", "Die Sprachnachricht konnte nicht abgespielt werden." },

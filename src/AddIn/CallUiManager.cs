@@ -151,6 +151,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
                 if (contactItem == null)
                 {
                     contactItem = CreateNewContactItem(callUi.ContactInfo);
+                    callUi.ContactItem = contactItem;
                 }
 
                 try

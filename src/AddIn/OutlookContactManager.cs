@@ -64,11 +64,13 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
 
                 // The COM references are released from the most specific object out: items, then
                 // folder, then application. Each field is set to null so it cannot be used after
-                // release.
-                Marshal.ReleaseComObject(this.contactItems);
+                // release; one that was never obtained is skipped.
+                if (this.contactItems != null)
+                    Marshal.ReleaseComObject(this.contactItems);
                 this.contactItems = null;
 
-                Marshal.ReleaseComObject(this.contactFolder);
+                if (this.contactFolder != null)
+                    Marshal.ReleaseComObject(this.contactFolder);
                 this.contactFolder = null;
 
                 this.lastSelectedContactItems = null;
@@ -77,7 +79,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
                 
                 this.retrieveContactThread = null;
 
-                Marshal.ReleaseComObject(this.outlookApplication);
+                if (this.outlookApplication != null)
+                    Marshal.ReleaseComObject(this.outlookApplication);
                 this.outlookApplication = null;
 
                 this.thisAddIn = null;
@@ -255,8 +258,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
 
                 // Items is a one-based COM collection, so the index runs from 1 to Count
                 // inclusive. The loop ends when the folder runs out or once the in-memory list has
-                // grown past 5000, and the list then holds at most 5001 entries.
-                for (int i = 1; outlookContactItems.Count <= 5000 && i <= this.contactItems.Count; i++)
+                // reached 5000, and the list then holds at most 5000 entries.
+                for (int i = 1; outlookContactItems.Count < 5000 && i <= this.contactItems.Count; i++)
                 {
                     Outlook.ContactItem contactItem = this.contactItems[i] as Outlook.ContactItem;
                     if (contactItem != null)

@@ -83,7 +83,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
         public override void Deinitialize()
         {
             // The base is deinitialized only when a button exists. The timer is stopped and
-            // disposed in every case.
+            // disposed in every case, and a new one waits for a later Initialize.
             if (this.button != null)
             {
                 base.Deinitialize();
@@ -91,6 +91,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             }
             checkSelectionTimer.Stop();
             checkSelectionTimer.Dispose();
+            checkSelectionTimer = new Timer();
         }
 
         /// <summary>

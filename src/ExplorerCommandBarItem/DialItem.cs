@@ -48,6 +48,11 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                     this.comboBox.Tag = "CA_exp_CallComboBox";
                     this.Tag = this.comboBox.Tag;
                     this.comboBox.Change += ComboBoxChanged;
+                    // Deinitialize also drops the clear timer, so a new one is made for the new box.
+                    if (this.timerDialClear == null)
+                    {
+                        this.timerDialClear = new System.Timers.Timer(5000);
+                    }
                     this.timerDialClear.Elapsed += timerDialClearElapsed;
 
                     this.ComboBoxStyle = MsoComboStyle.msoComboLabel;

@@ -110,7 +110,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.Inspector
                     }
 
                     // Activate the call UI
-                    if (windowType == WindowType.Call)
+                    if ((windowType & WindowType.Call) == WindowType.Call)
                     {
                         manager.ThisAddIn.CallUiManager.ActivateCallUi(inspector);
                     }

@@ -76,15 +76,16 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBar
         #region Methods
 
         /// <summary>
-        /// Safe to call again: the bar is created only when missing, but events are connected again
-        /// each time.
+        /// Safe to call again: the bar is created, and events are connected, only when it is
+        /// missing.
         /// </summary>
         public virtual void Initialize()
         {
             DebugLog.Instance.Enter(MethodBase.GetCurrentMethod());
             try
             {
-                if (CommandBar == null)
+                bool created = CommandBar == null;
+                if (created)
                 {
                     // The bar is created as temporary, so the host does not keep it between
                     // sessions.
@@ -110,7 +111,10 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBar
                 // The caption is set here because it can only be written once the bar exists.
                 UpdateLanguage();
 
-                ConnectEvents();
+                if (created)
+                {
+                    ConnectEvents();
+                }
             }
             catch (Exception err)
             {

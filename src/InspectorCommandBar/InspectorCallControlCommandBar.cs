@@ -239,8 +239,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBar
 
             if (loginStatus == "Log Out")
             {
-                // Clear current call info
-                currentCallControlInfo = null;
+                // Clear current call info; the next call can take the toolbar again
+                Deactivate();
             }
 
             DebugLog.Instance.Exit(MethodBase.GetCurrentMethod());

@@ -156,6 +156,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem
             try
             {
                 this.currentCallControlInfo = null;
+                this.CommandBar.WrappedInspector.ActivateCallControlRequest -= this.Activate;
                 this.CommandBar.WrappedInspector.ActivateCallControlRequest += new CallControlDelegateEventHandler(this.Activate);
             }
             catch (NullReferenceException nullrefexception)

@@ -41,6 +41,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem.CallControl
 			// Must stay paired with the unsubscriptions in DisconnectEvents.
 			SettingsManager.TransferNumbersUpdated += UpdateTransferList;
 			timerClearTransferComboBox.Elapsed += TimerClearTransferComboBoxElapsed;
+			// Elapsed then runs on the UI thread, which owns the toolbar.
+			timerClearTransferComboBox.SynchronizingObject = CommandBar.WrappedInspector.Manager.ThisAddIn.Controller.UIThreadAccessor;
 			DebugLog.Instance.Exit(MethodBase.GetCurrentMethod());
 		}
 
@@ -128,9 +130,9 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem.CallControl
 				
 		private List<string> transferItemList;
 		/// <summary>
-		/// One timer shared by every instance (static); its 5000 ms interval means the entered text
-		/// clears about five seconds after a transfer.
+		/// One timer per window's item; its 5000 ms interval means the entered text clears about
+		/// five seconds after a transfer.
 		/// </summary>
-		private static Timer timerClearTransferComboBox = new Timer(5000d);
+		private Timer timerClearTransferComboBox = new Timer(5000d);
 	}
 }

@@ -224,9 +224,10 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem.NS1000Comma
 		{
 			if (disposing)
 			{
-				// Only closes the menu. Dispose is reached through Deinitialize before the base
+				// Closes and frees the menu. Dispose is reached through Deinitialize before the base
 				// class is deinitialized.
 				contextMenu.Close();
+				contextMenu.Dispose();
 			}
 		}
 

@@ -253,9 +253,9 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem.NS1000Comma
         {
             if (disposing)
             {
-                // Only Close is called; the menu object is kept as it is, so a later Show after
-                // Deinitialize still targets the same instance.
+                // The menu is closed and freed with its items.
                 this.contextMenu.Close();
+                this.contextMenu.Dispose();
             }
         }
 
