@@ -478,18 +478,11 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
         {
             try
             {
-                MethodInvoker methodInvoker = null;
                 // Availability events can arrive on other threads. The call is re-posted
                 // asynchronously to the UI thread, and the same method runs again there.
                 if (CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.UIThreadAccessor.InvokeRequired)
                 {
-                    CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.UIThreadAccessor.BeginInvoke((MethodInvoker)
-                            (methodInvoker ?? (methodInvoker = () =>
-                        {
-
-                            UpdateAvailability();
-
-                        })));
+                    CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.UIThreadAccessor.BeginInvoke((MethodInvoker)(() => UpdateAvailability()));
                 }
                 else
                 {

@@ -159,13 +159,12 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
             {
                 if (CommandBar.WrappedExplorer.Manager.ThisAddIn.Controller.CallManager.HasActiveCalls)
                 {
-                    // The names are swapped: x holds the vertical position and y the horizontal
-                    // one. The menu opens just below the button, at screen coordinates (Left, Top
+                    // The menu opens just below the button, at screen coordinates (Left, Top
                     // + Height); for example, Top 100 and Height 22 give a row of 122.
-                    int x = Ctrl.Top + Ctrl.Height;
-                    int y = Ctrl.Left;
+                    int top = Ctrl.Top + Ctrl.Height;
+                    int left = Ctrl.Left;
 
-                    callMenu.Show(y, x);
+                    callMenu.Show(left, top);
                 }
             }
             catch (Exception ex)

@@ -197,18 +197,18 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                 this.PopulateContactMenu(selection);
             }
             // The menu opens directly below the button: top plus height.
-            var height = Ctrl.Top + Ctrl.Height;
+            var top = Ctrl.Top + Ctrl.Height;
             var left = Ctrl.Left;
 
             // isMailitem comes from the most recent CheckEnabled, which picks between the e-mail
             // and contact menus.
             if (isMailitem)
             {
-                this.contactMenu.ShowEmailContextMenu(left, height);
+                this.contactMenu.ShowEmailContextMenu(left, top);
             }
             else
             {
-                this.contactMenu.ShowContactContextMenu(left, height, true);
+                this.contactMenu.ShowContactContextMenu(left, top, true);
             }
             Marshal.ReleaseComObject(selection);
             selection = null;

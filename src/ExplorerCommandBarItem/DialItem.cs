@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBars;
 using Lorvolin.CA.OutlookIntegrationCommon.Language;
 using Lorvolin.CA.OutlookIntegrationCommon.Control;
-using Timer = System.Timers;
 using Lorvolin.CA.OutlookIntegrationCommon.Common;
 using Lorvolin.CA.OutlookIntegration2003.AddIn;
 using Lorvolin.CA.OutlookIntegration2003.CommandBarControlWrapper;
@@ -237,11 +236,11 @@ namespace Lorvolin.CA.OutlookIntegration2003.ExplorerCommandBarItem
                 this.timerDialClear.Stop();
 
                 // Appending string.Empty turns a null Text into "", so Trim cannot throw.
-                string num = (ctrl.Text + string.Empty).Trim();
+                string enteredNumber = (ctrl.Text + string.Empty).Trim();
 
-                if (!string.IsNullOrEmpty(num))
+                if (!string.IsNullOrEmpty(enteredNumber))
                 {
-                    this.dialedNumber = num;
+                    this.dialedNumber = enteredNumber;
                     // At most 32 characters are dialled. A 40-character entry keeps its first 32,
                     // and trimming may shorten that further.
                     if (this.dialedNumber.Length > 32)
