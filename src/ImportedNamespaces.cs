@@ -1,6 +1,6 @@
-// Namespaces of the add-in that files of the first commit import (ExplorerCommandBar.cs,
-// AnswerItem.cs, DialItem.cs, OutlookContactManager.cs) but that hold none of the types those
-// files use. They are declared here, empty, so that the imports resolve.
+// Namespaces of the add-in that ExplorerCommandBar.cs, AnswerItem.cs, DialItem.cs and
+// OutlookContactManager.cs import but that hold none of the types those files use. They are
+// declared here, empty, so that the imports resolve.
 
 namespace Lorvolin.CA.OutlookIntegration2003.Common
 {

@@ -17,7 +17,7 @@ namespace Lorvolin.CA.OutlookIntegrationCommon.AddIn
     {
         #region Private Attributes
         /// <summary>The most contacts kept; more are not added.</summary>
-        private const int MaximumContactItems = 5000;
+        protected const int MaximumContactItems = 5000;
 
         private static AbstractOutlookContactManager current;
         private readonly object syncRoot = new object();

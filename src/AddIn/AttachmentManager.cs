@@ -208,22 +208,22 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
 		/// <summary>
 		/// To check whether the file type is in our list
 		/// </summary>
-		/// <param name="fileType">the checked file type</param>
+		/// <param name="fileName">the checked file name</param>
 		/// <param name="fileTypeList">the file type list</param>
 		/// <returns>true: in the list; false: not in the list</returns>
-		private static Boolean IsMatchFileType(string fileType, params String[] fileTypeList)
+		private static Boolean IsMatchFileType(string fileName, params String[] fileTypeList)
 		{
 			DebugLog.Instance.Enter(MethodInfo.GetCurrentMethod());
 
 			Boolean retValue = false;
 
-			if (!String.IsNullOrEmpty(fileType) && fileTypeList != null)
+			if (!String.IsNullOrEmpty(fileName) && fileTypeList != null)
 			{
 				foreach (String fileTypeName in fileTypeList)
 				{
 					// For example, "msg.WAV" matches ".wav", and "a.tiff" matches ".tiff" but not
 					// ".tif".
-					if (fileType.EndsWith(fileTypeName, StringComparison.OrdinalIgnoreCase))
+					if (fileName.EndsWith(fileTypeName, StringComparison.OrdinalIgnoreCase))
 					{
 						retValue = true;
 						break;

@@ -365,12 +365,12 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
                         // displayed, occupied and call id state the same for both.
                         foreach (KeyValuePair<string, CallUi> item in CallUiList)
                         {
-                            ContactItem ui = item.Value.ContactItem as ContactItem;
+                            ContactItem otherContactItem = item.Value.ContactItem as ContactItem;
 
-                            if (ui != null)
+                            if (otherContactItem != null)
                             {
                                 // Check with EntryID first, if that cannot find contact item, check again with CreationTime(For new contact that has EntryID null)
-                                if (string.Compare(ui.EntryID, contactItem.EntryID, StringComparison.OrdinalIgnoreCase) == 0 || DateTime.Compare(ui.CreationTime, contactItem.CreationTime) == 0)
+                                if (string.Compare(otherContactItem.EntryID, contactItem.EntryID, StringComparison.OrdinalIgnoreCase) == 0 || DateTime.Compare(otherContactItem.CreationTime, contactItem.CreationTime) == 0)
                                 {
                                     // If it is, synchronize this UI with opened UI
                                     callUi.ContactInfo.Displayed = item.Value.ContactInfo.Displayed;

@@ -23,8 +23,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn {
             DebugLog.Instance.Enter(MethodInfo.GetCurrentMethod());
 
             if (mailItem != null) {
-                string senderAddressType = OutlookContactManager.ConvertEmailAddressToSMTPType(mailItem.Application, mailItem.SenderEmailType, mailItem.SenderEmailAddress);
-                List<IContactContextMenu> checkedSender = base.SearchContactList(mailItem.SenderName, mailItem.SenderEmailAddress, senderAddressType);
+                string senderSmtpAddress = OutlookContactManager.ConvertEmailAddressToSMTPType(mailItem.Application, mailItem.SenderEmailType, mailItem.SenderEmailAddress);
+                List<IContactContextMenu> checkedSender = base.SearchContactList(mailItem.SenderName, mailItem.SenderEmailAddress, senderSmtpAddress);
 
                 // return the list with check row data
                 base.InsertSenderList(checkedSender);
@@ -44,7 +44,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn {
                     if ((recipient.Type == (int)Outlook.OlMailRecipientType.olTo) ||
                          (recipient.Type == (int)Outlook.OlMailRecipientType.olCC) ||
                          (recipient.Type == (int)Outlook.OlMailRecipientType.olBCC)) {
-                        string addressType = string.Empty;
+                        string smtpAddress = string.Empty;
                         List<IContactContextMenu> checkedRecipients = new List<IContactContextMenu>();
                         
                         bool isDistributionList = false;
@@ -73,23 +73,23 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn {
                                 // Each member is looked up and inserted on its own, so a list of
                                 // five members gives five insert calls.
                                 foreach (Outlook.AddressEntry addressEntry in addressEntries) {
-                                    addressType = OutlookContactManager.ConvertEmailAddressToSMTPType(addressEntry.Application, addressEntry.Type, addressEntry.Address);
-                                    checkedRecipients = base.SearchContactList(addressEntry.Name, addressEntry.Address, addressType);
+                                    smtpAddress = OutlookContactManager.ConvertEmailAddressToSMTPType(addressEntry.Application, addressEntry.Type, addressEntry.Address);
+                                    checkedRecipients = base.SearchContactList(addressEntry.Name, addressEntry.Address, smtpAddress);
 
                                     base.InsertRecipientList(checkedRecipients);
                                 }
                             }
                             else {
-                                addressType = OutlookContactManager.ConvertEmailAddressToSMTPType(recipient.Application, recipient.AddressEntry.Type, recipient.AddressEntry.Address);
-                                checkedRecipients = base.SearchContactList(recipient.AddressEntry.Name, recipient.AddressEntry.Address, addressType);
+                                smtpAddress = OutlookContactManager.ConvertEmailAddressToSMTPType(recipient.Application, recipient.AddressEntry.Type, recipient.AddressEntry.Address);
+                                checkedRecipients = base.SearchContactList(recipient.AddressEntry.Name, recipient.AddressEntry.Address, smtpAddress);
                                 
                                 base.InsertRecipientList(checkedRecipients);
                             }
                             
                         }
                         else {
-                            addressType = OutlookContactManager.ConvertEmailAddressToSMTPType(recipient.Application, recipient.AddressEntry.Type, recipient.AddressEntry.Address);
-                            checkedRecipients = base.SearchContactList(recipient.AddressEntry.Name, recipient.AddressEntry.Address, addressType);
+                            smtpAddress = OutlookContactManager.ConvertEmailAddressToSMTPType(recipient.Application, recipient.AddressEntry.Type, recipient.AddressEntry.Address);
+                            checkedRecipients = base.SearchContactList(recipient.AddressEntry.Name, recipient.AddressEntry.Address, smtpAddress);
                             
                             // return the list with check row data
                             base.InsertRecipientList(checkedRecipients);

@@ -83,7 +83,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
                         {
                             // The e-mail address is passed as the display name too, so the
                             // fallback below adds the same address again.
-                            outgoingMail = GetReceipient(outgoingMail, emailInfo, emailInfo.Email);
+                            outgoingMail = AddRecipient(outgoingMail, emailInfo, emailInfo.Email);
                         }
                     }
 
@@ -111,11 +111,11 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
         #region Private methods
 
         /// <summary>
-        /// To get the Receipient from the Email
+        /// Adds a recipient to the e-mail
         /// </summary>
         /// <param name="outgoingMail"></param>
         /// <returns></returns>
-        private static Outlook.MailItem GetReceipient(Outlook.MailItem outgoingMail, EmailInfo emailInfo, string name)
+        private static Outlook.MailItem AddRecipient(Outlook.MailItem outgoingMail, EmailInfo emailInfo, string name)
         {
             DebugLog.Instance.Enter(System.Reflection.MethodBase.GetCurrentMethod());
 
@@ -126,12 +126,10 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
             //For removing a unresolved names in Toolbar
             if (recipient != null)
             {
-                bool resolve = recipient.Resolve();
-
                 // An unresolved name is removed by index Count, which is the entry just added. It
                 // is then re-added from the e-mail address, and that second entry is not checked
                 // again here.
-                if (!resolve)
+                if (!recipient.Resolve())
                 {
                     outgoingMail.Recipients.Remove(outgoingMail.Recipients.Count);
                     recipient = outgoingMail.Recipients.Add(emailInfo.Email);

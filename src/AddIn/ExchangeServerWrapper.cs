@@ -95,7 +95,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
             }
 
             string email = string.Empty;
-            IntPtr mapiProp = IntPtr.Zero;
+            IntPtr propValue = IntPtr.Zero;
             IntPtr comObj = IntPtr.Zero;
             IntPtr entryProp = IntPtr.Zero;
             uint entryPropId = 972947486; // PR_SMTP_ADDRESS
@@ -117,17 +117,17 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
 
                 try
                 {
-                    Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.HrGetOneProp(entryProp, entryPropId, ref mapiProp);
+                    Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.HrGetOneProp(entryProp, entryPropId, ref propValue);
                     // A zero buffer means the property was not returned, so there is no SPropValue
                     // to read.
-                    if (mapiProp == IntPtr.Zero)
+                    if (propValue == IntPtr.Zero)
                     {
                         Lorvolin.LoggerIF.ErrorLog.Instance.Warning(System.Reflection.MethodBase.GetCurrentMethod(), "Fail to get the field from the MAPI property");
                         Lorvolin.LoggerIF.DebugLog.Instance.Exit(System.Reflection.MethodBase.GetCurrentMethod());
                         return string.Empty;
                     }
 
-                    Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.SPropValue mapiResult = (Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.SPropValue)Marshal.PtrToStructure(mapiProp, typeof(Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.SPropValue));
+                    Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.SPropValue mapiResult = (Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.SPropValue)Marshal.PtrToStructure(propValue, typeof(Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.SPropValue));
                     // The property value is read as a pointer to an ANSI string held inside the
                     // MAPI buffer, so it is copied out before the buffer is freed.
                     email = Marshal.PtrToStringAnsi(new IntPtr(mapiResult.Value));
@@ -141,9 +141,9 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
             {
                 // Release order is the reverse of acquisition: MAPI buffer, queried interface,
                 // then IUnknown, each only if obtained.
-                if (mapiProp != IntPtr.Zero)
+                if (propValue != IntPtr.Zero)
                 {
-                    Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.MAPIFreeBuffer(mapiProp);
+                    Lorvolin.CA.OutlookIntegrationCommon.Win32Interop.UnsafeNativeMethods.MAPIFreeBuffer(propValue);
                 }
 
                 if (entryProp != IntPtr.Zero)

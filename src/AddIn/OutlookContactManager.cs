@@ -254,12 +254,12 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
             {
                 // The initial capacity matches the 5000-contact limit used by the loop and by the
                 // warning below.
-                List<IContactContextMenu> outlookContactItems = new List<IContactContextMenu>(5000);
+                List<IContactContextMenu> outlookContactItems = new List<IContactContextMenu>(MaximumContactItems);
 
                 // Items is a one-based COM collection, so the index runs from 1 to Count
                 // inclusive. The loop ends when the folder runs out or once the in-memory list has
                 // reached 5000, and the list then holds at most 5000 entries.
-                for (int i = 1; outlookContactItems.Count < 5000 && i <= this.contactItems.Count; i++)
+                for (int i = 1; outlookContactItems.Count < MaximumContactItems && i <= this.contactItems.Count; i++)
                 {
                     Outlook.ContactItem contactItem = this.contactItems[i] as Outlook.ContactItem;
                     if (contactItem != null)
@@ -293,7 +293,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
                 {
                     MessageBoxManager.Instance.CloseModelessMessageBox();
 
-                    if (this.TotalOutlookContactItems() >= 5000)
+                    if (this.TotalOutlookContactItems() >= MaximumContactItems)
                     {
                         MessageBoxManager.Instance.ShowModalMessageBox(
                             OILanguageController.GetInstance.InfoMessage.Category,
@@ -601,12 +601,12 @@ namespace Lorvolin.CA.OutlookIntegration2003.AddIn
         /// <summary>
         /// ContactConnector NotifyGetOutlookContactNameList event handler
         /// </summary>
-        /// <param name="callerNumber"></param>
-        private void ContactConnector_NotifyGetOutlookContactNameList(List<string> callerNumber)
+        /// <param name="callerNumbers"></param>
+        private void ContactConnector_NotifyGetOutlookContactNameList(List<string> callerNumbers)
         {
             DebugLog.Instance.Enter(MethodInfo.GetCurrentMethod());
-            //Remove duplicated callerNumber
-            List<string> callerNumberList = callerNumber.Distinct().ToList<string>();
+            //Remove duplicated callerNumbers
+            List<string> callerNumberList = callerNumbers.Distinct().ToList<string>();
 
             // Every distinct requested number gets a key, mapped to either the contact name or an
             // empty string. Duplicates in the request were removed above, so each number is looked
