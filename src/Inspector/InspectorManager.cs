@@ -104,8 +104,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.Inspector
             if (inspector != null)
             {
                 WindowType? windowType = null;
-                // Built-in controls are hidden on every inspector, including items that are not
-                // wrapped.
+                // The add-in's own controls (CA_ins_*) that the window still holds are hidden on
+                // every inspector, including items that are not wrapped.
                 HideInspectorControls(inspector);
 
                 // Get Inspector item
@@ -268,10 +268,9 @@ namespace Lorvolin.CA.OutlookIntegration2003.Inspector
 
             object missing = System.Type.Missing;
 
-            List<string> lstToolBarItems = new List<string>(Constant.Inspector.Tag.InspectorItems);
-            foreach (string strTag in lstToolBarItems)
+            foreach (string strTag in Constant.Inspector.Tag.InspectorItems)
             {
-                // The 1 is the Type argument of FindControls, passed together with the tag.
+                // The 1 is the Id argument of FindControls, passed together with the tag.
                 // Controls hidden here stay hidden for the life of the window.
                 Office.CommandBarControls commandBarControls = inspector.CommandBars.FindControls(missing, 1, strTag, missing);
                 if (commandBarControls != null)

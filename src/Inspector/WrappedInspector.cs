@@ -26,7 +26,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.Inspector
         private const int DEFAULT_COMMANDBAR_ROW_INDEX = -1;
         #endregion
 
-        private int commandInitialBarRowIndex = DEFAULT_COMMANDBAR_ROW_INDEX;
+        private int commandBarInitialRowIndex = DEFAULT_COMMANDBAR_ROW_INDEX;
 
         #region Member Variables
         private Guid id = Guid.Empty;
@@ -157,7 +157,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.Inspector
                         commandBarList.Clear();
 
                         // reset the command bar row index
-                        commandInitialBarRowIndex = DEFAULT_COMMANDBAR_ROW_INDEX;
+                        commandBarInitialRowIndex = DEFAULT_COMMANDBAR_ROW_INDEX;
                     }
                 }
             }
@@ -184,13 +184,13 @@ namespace Lorvolin.CA.OutlookIntegration2003.Inspector
         {
             get
             {
-                return commandInitialBarRowIndex;
+                return commandBarInitialRowIndex;
             }
             set
             {
-                if (DEFAULT_COMMANDBAR_ROW_INDEX == commandInitialBarRowIndex)
+                if (DEFAULT_COMMANDBAR_ROW_INDEX == commandBarInitialRowIndex)
                 {
-                    commandInitialBarRowIndex = value;
+                    commandBarInitialRowIndex = value;
                 }
             }
         }
@@ -242,8 +242,8 @@ namespace Lorvolin.CA.OutlookIntegration2003.Inspector
         /// <summary>
         /// ActivateCallControl
         /// </summary>
-        /// <param name="callControlItem">call control</param>
-        public void ActivateCallControl(CallControlInfo callControlItem)
+        /// <param name="callControlInfo">call control</param>
+        public void ActivateCallControl(CallControlInfo callControlInfo)
         {
             DebugLog.Instance.Enter(MethodInfo.GetCurrentMethod());
 
@@ -252,7 +252,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.Inspector
             {
                 try
                 {
-                    ActivateCallControlRequest(callControlItem);
+                    ActivateCallControlRequest(callControlInfo);
                 }
                 catch (Exception e)
                 {
@@ -276,7 +276,7 @@ namespace Lorvolin.CA.OutlookIntegration2003.Inspector
             DebugLog.Instance.Enter(MethodInfo.GetCurrentMethod());
 
             // 前回使用時の位置で上書きすると配置がおかしくなるので手動整列に対応します
-            commandInitialBarRowIndex = DEFAULT_COMMANDBAR_ROW_INDEX;
+            commandBarInitialRowIndex = DEFAULT_COMMANDBAR_ROW_INDEX;
 
             foreach (AbstractInspectorCommandBar commandBar in commandBarList)
             {

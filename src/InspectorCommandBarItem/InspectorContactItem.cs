@@ -122,14 +122,14 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem
                 {
                     // An "as" cast yields null when the result is not a ContactMenu, and the Show
                     // call below then throws and is logged.
-                    contactMenu = this.CommandBar.WrappedInspector.Manager.ThisAddIn.ContactMenuManager.PopulateContactMenu(((Outlook._Inspector)CommandBar.WrappedInspector.Inspector).CurrentItem) as ContactMenu;
+                    contactMenu = this.CommandBar.WrappedInspector.Manager.ThisAddIn.ContactMenuManager.PopulateContactMenu(CommandBar.WrappedInspector.Inspector.CurrentItem) as ContactMenu;
 
                     // Calculate the location of context menu
                     int topPosition = ctrl.Top + ctrl.Height;
                     int leftPosition = ctrl.Left;
 
                     // Mail items get the email menu; any other item gets the contact menu.
-                    if (((Outlook._Inspector)CommandBar.WrappedInspector.Inspector).CurrentItem is Outlook.MailItem)
+                    if (CommandBar.WrappedInspector.Inspector.CurrentItem is Outlook.MailItem)
                     {
                         contactMenu.ShowEmailContextMenu(leftPosition, topPosition);
                     }

@@ -236,11 +236,11 @@ namespace Lorvolin.CA.OutlookIntegration2003.InspectorCommandBarItem.NS1000Comma
             DebugLog.Instance.Enter(MethodBase.GetCurrentMethod());
 
             // Viewer を真下に開くために必要
-            int t = Ctrl.Top + Ctrl.Height;
-            int l = Ctrl.Left;
+            int top = Ctrl.Top + Ctrl.Height;
+            int left = Ctrl.Left;
 
-            // Show(x, y) takes screen coordinates, so l is passed before t.
-            this.contextMenu.Show(l, t);
+            // Show(x, y) takes screen coordinates, so left is passed before top.
+            this.contextMenu.Show(left, top);
 
             DebugLog.Instance.Exit(MethodBase.GetCurrentMethod());
         }
