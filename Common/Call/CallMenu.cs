@@ -98,20 +98,20 @@ namespace Lorvolin.CA.OutlookIntegrationCommon.Call
             string status;
             switch (call.CallStatus)
             {
-                case "IncomingRinging":
+                case CallState.IncomingRinging:
                     status = texts.StatusIncoming;
                     break;
-                case "OutgoingRinging":
+                case CallState.OutgoingRinging:
                     status = texts.StatusRinging;
                     break;
-                case "Recall":
+                case CallState.Recall:
                     status = texts.StatusRecall;
                     break;
-                case "Talking":
-                case "Conferenced":
+                case CallState.Talking:
+                case CallState.Conferenced:
                     status = texts.StatusConnected;
                     break;
-                case "Hold":
+                case CallState.Hold:
                     status = texts.StatusHold;
                     break;
                 default:

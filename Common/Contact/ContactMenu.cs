@@ -147,9 +147,8 @@ namespace Lorvolin.CA.OutlookIntegrationCommon.Contact
                     string number = phone.Value;
                     items.Add(CreateItem(string.Format(texts.CallPhoneFormat, phone.Key, number), delegate { MakeCall(number); }));
                 }
-                foreach (string email in emails)
+                foreach (string address in emails)
                 {
-                    string address = email;
                     items.Add(CreateItem(string.Format(texts.SendEmailFormat, address), delegate { Compose(new List<string> { address }); }));
                 }
             }

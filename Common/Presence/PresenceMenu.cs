@@ -56,10 +56,9 @@ namespace Lorvolin.CA.OutlookIntegrationCommon.Presence
                     {
                         continue;
                     }
-                    PresenceStatus status = presenceStatus;
-                    ToolStripMenuItem item = new ToolStripMenuItem(status.Status, status.PresenceImage);
-                    item.Checked = own != null && own.Status == status.Status;
-                    item.Click += delegate { SetPresenceStatus(status); };
+                    ToolStripMenuItem item = new ToolStripMenuItem(presenceStatus.Status, presenceStatus.PresenceImage);
+                    item.Checked = own != null && own.Status == presenceStatus.Status;
+                    item.Click += delegate { SetPresenceStatus(presenceStatus); };
                     items.Add(item);
                 }
             }
