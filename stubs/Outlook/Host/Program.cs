@@ -98,7 +98,7 @@ namespace OutlookHost
                     string command = string.Join(" ", words);
                     Print("pending\n");
                     ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle,
-                        (state, timedOut) => Print(Complete(uiThread, result, command)), null, -1, true);
+                        (state, timedOut) => Print(Complete(uiThread, result, command)), null, Timeout.Infinite, true);
                 }
 
                 if (commands.QuitRequested)

@@ -214,9 +214,9 @@ namespace OutlookHost
     }
 
     /// <summary>
-    /// Encodes "Name &lt;address&gt;" or a bare address into name and address.
+    /// Splits "Name &lt;address&gt;" or a bare address into name and address.
     /// </summary>
-    internal static class MailAddress
+    internal static class NameAndAddress
     {
         internal static void Split(string text, out string name, out string address)
         {
@@ -535,7 +535,7 @@ namespace Microsoft.Office.Interop.Outlook
         public bool ResolveAll()
         {
             bool all = true;
-            foreach (RecipientClass recipient in (IEnumerable)this)
+            foreach (RecipientClass recipient in this)
             {
                 all &= recipient.Resolve();
             }
@@ -643,7 +643,7 @@ namespace Microsoft.Office.Interop.Outlook
             }
             string name;
             string address;
-            MailAddress.Split(Name, out name, out address);
+            NameAndAddress.Split(Name, out name, out address);
             if (address.Contains("@"))
             {
                 Name = name;

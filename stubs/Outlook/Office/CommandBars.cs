@@ -562,13 +562,13 @@ namespace Microsoft.Office.Core
         protected List<T> SameTag<T>() where T : CommandBarControlClass
         {
             List<T> result = new List<T>();
-            CommandBarsClass windows = Bar.Owner;
-            if (windows == null || string.IsNullOrEmpty(Tag))
+            CommandBarsClass owner = Bar.Owner;
+            if (owner == null || string.IsNullOrEmpty(Tag))
             {
                 result.Add((T)this);
                 return result;
             }
-            foreach (CommandBarsClass window in windows.AllWindows)
+            foreach (CommandBarsClass window in owner.AllWindows)
             {
                 foreach (CommandBarClass bar in window.Bars)
                 {
@@ -600,17 +600,17 @@ namespace Microsoft.Office.Core
         {
             get
             {
-                int text = 8 + 6 * (Caption ?? string.Empty).Length;
+                int captionWidth = 8 + 6 * (Caption ?? string.Empty).Length;
                 switch (Style)
                 {
                     case MsoButtonStyle.msoButtonIcon:
                         return 23;
                     case MsoButtonStyle.msoButtonIconAndCaption:
-                        return 23 + text;
+                        return 23 + captionWidth;
                     case MsoButtonStyle.msoButtonCaption:
-                        return text;
+                        return captionWidth;
                     default:
-                        return Picture != null ? 23 : text;
+                        return Picture != null ? 23 : captionWidth;
                 }
             }
         }
